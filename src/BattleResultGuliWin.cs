@@ -1,0 +1,113 @@
+using System;
+using Callback = SuperFramework.Callback;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using EventCallback0 = FairyGUI.EventCallback0;
+using BlurFilter = FairyGUI.BlurFilter;
+using Controller = FairyGUI.Controller;
+using EventCallback1 = FairyGUI.EventCallback1;
+using EventContext = FairyGUI.EventContext;
+using Frame = FairyGUI.Frame;
+using GBasicTextField = FairyGUI.GBasicTextField;
+using GButton = FairyGUI.GButton;
+using GComponent = FairyGUI.GComponent;
+using GGraph = FairyGUI.GGraph;
+using GGroup = FairyGUI.GGroup;
+using GImage = FairyGUI.GImage;
+using GLabel = FairyGUI.GLabel;
+using GList = FairyGUI.GList;
+using GLoader = FairyGUI.GLoader;
+using GMovieClip = FairyGUI.GMovieClip;
+using GObject = FairyGUI.GObject;
+using GoWrapper = FairyGUI.GoWrapper;
+using GProgressBar = FairyGUI.GProgressBar;
+using GRichTextField = FairyGUI.GRichTextField;
+using GRoot = FairyGUI.GRoot;
+using GSlider = FairyGUI.GSlider;
+using GTextField = FairyGUI.GTextField;
+using GTextInput = FairyGUI.GTextInput;
+using GTimers = FairyGUI.GTimers;
+using GTreeNode = FairyGUI.GTreeNode;
+using GTween = FairyGUI.GTween;
+using Mesh3DTest = FairyGUI.Mesh3DTest;
+using PackageItem = FairyGUI.PackageItem;
+using ParticleSystemTest = FairyGUI.ParticleSystemTest;
+using Relations = FairyGUI.Relations;
+using RelationType = FairyGUI.RelationType;
+using RenderMode = UnityEngine.RenderMode;
+using RenderTextureTest = FairyGUI.RenderTextureTest;
+using ScrollPane = FairyGUI.ScrollPane;
+using Stage = FairyGUI.Stage;
+using Transition = FairyGUI.Transition;
+using ValueCommand = FairyGUI.ValueCommand;
+using Vibration = FairyGUI.Vibration;
+using Window = FairyGUI.Window;
+using WindowAnimation = FairyGUI.WindowAnimation;
+
+namespace HitBall
+{
+    /// <summary>
+    /// Short result banner shown after each sub-chapter is cleared. It closes itself after 1.5 s
+    /// and then runs the caller's continuation.
+    /// </summary>
+    public class BattleResultGuliWin : BaseWindow
+    {
+        private Callback callbackOnClose;
+
+        public BattleResultGuliWin(Callback callbackOnClose = null) : base()
+        {
+            this.callbackOnClose = callbackOnClose;
+            this.createUI("HitBall", "BattleResultGuliWinUI", onUIComlete, false);
+        }
+
+        public void onUIComlete()
+        {
+            GameCtrl.PlayShortSound("Sound_fighting");
+            int total = BattleCtrl.inst.ammoTotal;
+            int left = BattleCtrl.inst.ammoCount;
+            // The "show" state depends on ammo left. The checks for 0 and 1 left come first, so
+            // they win over the total-minus-left cases.
+            Controller ctrl = comp.GetController("show");
+            if (left == 0)
+            {
+                ctrl.selectedIndex = 4;
+            }
+            else if (left == 1)
+            {
+                ctrl.selectedIndex = 3;
+            }
+            else if (total == left + 2)
+            {
+                ctrl.selectedIndex = 1;
+            }
+            else if (total == left + 1)
+            {
+                ctrl.selectedIndex = 0;
+            }
+            else
+            {
+                ctrl.selectedIndex = 2;
+            }
+
+            // Closes on a timer, with no button, so the continuation always runs 1.5 s after the
+            // banner opens.
+            this.doOnce(1.5f, onClose);
+        }
+
+        private void onClose(object o = null)
+        {
+            this.Close();
+            // The continuation can run after the scene has been left. Its exception is only
+            // logged, so closing still completes.
+            try
+            {
+                this.callbackOnClose?.Invoke();
+            }
+            catch (Exception e)
+            {
+                Debug.Log("提前退出场景。");
+            }
+        }
+    }
+}

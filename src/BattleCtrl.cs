@@ -203,6 +203,7 @@ namespace HitBall
             effects.Add("Effect_Ammo_2_explosion");
             effects.Add("Effect_Ammo_5_dis");
             effects.Add("Effect_Ammo_5_dis2");
+            preloadEffects(effects);
         }
         /// <summary>
         /// Chains through the list the same way preloadSounds does, one load per callback, and
@@ -217,7 +218,7 @@ namespace HitBall
             GameCtrl.inst.GetBattleEffectPrefab(effects[0], p=>
             {
                 effects.RemoveAt(0);
-                this.preloadSounds(effects);
+                this.preloadEffects(effects);
             });
         }
 

@@ -3,11 +3,6 @@ using SuperFramework;
 using SuperFramework.FairyGUI3;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using ButtonEvent = SuperFramework.FairyGUI3.ButtonEvent;
-using CButton = SuperFramework.FairyGUIUtils.CButton;
-using CImage = SuperFramework.FairyGUIUtils.CImage;
-using CLabel = SuperFramework.FairyGUIUtils.CLabel;
-using CTextField = SuperFramework.FairyGUIUtils.CTextField;
 using Callback = SuperFramework.Callback;
 
 namespace HitBall

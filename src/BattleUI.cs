@@ -2,7 +2,6 @@ using FairyGUI;
 using SuperFramework;
 using SuperFramework.FairyGUI3;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 namespace HitBall

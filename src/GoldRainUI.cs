@@ -1,7 +1,6 @@
 using FairyGUI;
 using UnityEngine;
-using static LuaFramework.LuaHelper;
-using static GameCtrl;
+using static HitBall.GameCtrl;
 
 namespace HitBall
 {

@@ -1,7 +1,6 @@
 using FairyGUI;
 using System.Collections.Generic;
 using UnityEngine;
-using static LuaFramework.LuaHelper;
 
 namespace HitBall
 {

@@ -1,7 +1,5 @@
 using FairyGUI;
 using UnityEngine;
-using static LuaFramework.LuaHelper;
-using static LuaFramework.EventManager;
 
 namespace HitBall
 {

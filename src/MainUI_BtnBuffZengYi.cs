@@ -1,5 +1,4 @@
 using FairyGUI;
-using static LuaFramework.LuaHelper;
 
 namespace HitBall
 {

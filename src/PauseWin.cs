@@ -1,4 +1,3 @@
-using COSXML.Model;
 using FairyGUI;
 using UnityEngine;
 

@@ -1,0 +1,60 @@
+namespace HitBall
+{
+    public enum TankState
+    {
+        Normal,
+        // A random gift box.
+        Boxed,
+        // A gold box: a tank given by the shop, the lottery or the airdrop.
+        GoldBoxed,
+    }
+
+    // Main-screen guide steps, in the order they are shown.
+    public enum GuideId
+    {
+        GUIDE01_MERGE = 1,
+        GUIDE02_UNBOX = 2,
+        GUIDE03_NEW_TANK = 3,
+        GUIDE04_SELL = 4,
+    }
+
+    // The value is the page of the "itemType" controller in the reward views.
+    public enum CongratulationItemType
+    {
+        GOLD,
+        DIAMOND,
+        ITEM_SHOUYI,
+        ITEM_ZENGYI,
+        ITEM_TIME,
+        TANK,
+    }
+
+    // A tank on a grid plane. unlockSeconds counts a box down to its opening.
+    public class PlayerTank
+    {
+        public int tankId;
+        public TankState state;
+        public int unlockSeconds;
+        // Seconds gathered towards the next output.
+        internal float outputTime;
+
+        public PlayerTank(int tankId, TankState state, int unlockSeconds)
+        {
+            this.tankId = tankId;
+            this.state = state;
+            this.unlockSeconds = unlockSeconds;
+        }
+
+        public DOTank tank
+        {
+            get { return DataConfig.GetTank(tankId); }
+        }
+    }
+
+    // Data of the "TANK_OUTPUT" event.
+    public class PlayerTankOutput
+    {
+        public int planeId;
+        public ulong outputGold;
+    }
+}

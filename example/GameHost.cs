@@ -162,20 +162,17 @@ public static class GameHost
         return obj;
     }
 
-    // Names as show prints them: the object's name (its kind when it has none), "#n" for the n-th of a name.
+    // Names as show prints them: the object's name (its kind when it has none), and "#n" for the n-th of
+    // a name in reading order (top to bottom, left to right), which stays put when the game reorders layers.
     static List<KeyValuePair<string, GObject>> Named(GComponent com)
     {
-        var list = new List<KeyValuePair<string, GObject>>();
-        var seen = new Dictionary<string, int>();
         GObject[] children = com.GetChildren();
+        Func<GObject, string> baseName = o => string.IsNullOrEmpty(o.name) ? Kind(o) : o.name;
+        var list = new List<KeyValuePair<string, GObject>>();
         foreach (GObject c in children)
         {
-            string n = string.IsNullOrEmpty(c.name) ? Kind(c) : c.name;
-            int k;
-            seen.TryGetValue(n, out k);
-            seen[n] = k + 1;
-            bool twin = children.Count(o => (string.IsNullOrEmpty(o.name) ? Kind(o) : o.name) == n) > 1;
-            list.Add(new KeyValuePair<string, GObject>(twin ? n + "#" + k : n, c));
+            GObject[] twins = children.Where(o => o.visible && baseName(o) == baseName(c)).OrderBy(o => o.y).ThenBy(o => o.x).ToArray();
+            list.Add(new KeyValuePair<string, GObject>(twins.Length > 1 ? baseName(c) + "#" + Array.IndexOf(twins, c) : baseName(c), c));
         }
         return list;
     }

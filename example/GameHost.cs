@@ -171,7 +171,7 @@ public static class GameHost
         var list = new List<KeyValuePair<string, GObject>>();
         foreach (GObject c in children)
         {
-            GObject[] twins = children.Where(o => o.visible && baseName(o) == baseName(c)).OrderBy(o => o.y).ThenBy(o => o.x).ToArray();
+            GObject[] twins = children.Where(o => o.internalVisible && baseName(o) == baseName(c)).OrderBy(o => o.y).ThenBy(o => o.x).ToArray();
             list.Add(new KeyValuePair<string, GObject>(twins.Length > 1 ? baseName(c) + "#" + Array.IndexOf(twins, c) : baseName(c), c));
         }
         return list;
@@ -183,7 +183,7 @@ public static class GameHost
         foreach (string part in path.Split('/'))
         {
             GComponent com = cur as GComponent;
-            cur = com == null ? null : Named(com).FirstOrDefault(p => p.Key == part && p.Value.visible).Value;
+            cur = com == null ? null : Named(com).FirstOrDefault(p => p.Key == part && p.Value.internalVisible).Value;
             if (cur == null)
             {
                 throw new Exception("nothing on screen at " + path);
@@ -238,7 +238,7 @@ public static class GameHost
 
     static void ShowUI(StringBuilder sb, string label, GObject o, int depth)
     {
-        if (!o.visible)
+        if (!o.internalVisible)
         {
             return;
         }

@@ -200,15 +200,41 @@ namespace FairyGUI
             displayObject.Dispose();
         }
 
+        // The display gear (view attribute gear="controller:page,page"): the object shows only while the
+        // controller of that name on the nearest ancestor having it is on one of those pages.
+        internal string gearController;
+        internal int[] gearPages;
+
+        // Visible and shown by its display gear.
+        public bool internalVisible
+        {
+            get
+            {
+                if (!visible)
+                {
+                    return false;
+                }
+                for (GComponent p = parent; gearController != null && p != null; p = p.parent)
+                {
+                    Controller c = p.GetController(gearController);
+                    if (c != null)
+                    {
+                        return Array.IndexOf(gearPages, c.selectedIndex) >= 0;
+                    }
+                }
+                return true;
+            }
+        }
+
         // Stand-in's own (host input): true when a touch can reach the object: it is under GRoot and it
-        // and its ancestors are visible, touchable and enabled.
+        // and its ancestors are shown, touchable and enabled.
         public bool canTouch
         {
             get
             {
                 for (GObject o = this; o != null; o = o.parent)
                 {
-                    if (!o.visible || !o.touchable || !o._enabled)
+                    if (!o.internalVisible || !o.touchable || !o._enabled)
                     {
                         return false;
                     }

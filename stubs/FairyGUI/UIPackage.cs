@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Xml;
 using UnityEngine;
 using FairyGUI.Utils;
@@ -259,6 +260,10 @@ namespace FairyGUI
                 case "mode": ((GButton)obj).mode = v == "check" ? ButtonMode.Check : v == "radio" ? ButtonMode.Radio : ButtonMode.Common; break;
                 case "controller": ((GButton)obj).controllerName = v; break;
                 case "page": ((GButton)obj).page = int.Parse(v); break;
+                case "gear":
+                    obj.gearController = v.Substring(0, v.IndexOf(':'));
+                    obj.gearPages = v.Substring(v.IndexOf(':') + 1).Split(',').Select(int.Parse).ToArray();
+                    break;
                 case "item": ((GList)obj).defaultItem = v.StartsWith("ui://") ? v : "ui://" + name + "/" + v; break;
                 case "layout":
                     ((GList)obj).horizontal = v == "row";

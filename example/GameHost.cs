@@ -216,7 +216,7 @@ public static class GameHost
             : o is GImage ? "image" : o is GTextInput ? "input" : o is GRichTextField ? "richtext" : o is GTextField ? "text" : "object";
     }
 
-    // The visible UI tree (layers first), then the scene's objects and the ads on screen.
+    // The visible UI tree (layers first), then the scene's objects, the ads on screen and the music playing.
     public static string Show()
     {
         var sb = new StringBuilder();
@@ -233,6 +233,8 @@ public static class GameHost
             }
         }
         sb.AppendLine("ads: " + string.Join(", ", ADManager.Instance.openAds));
+        sb.AppendLine("music: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying)
+            .Select(a => a.clip.name + " vol " + a.volume.ToString("0.##", CultureInfo.InvariantCulture))));
         return sb.ToString();
     }
 

@@ -100,11 +100,12 @@ namespace HitBall
             else if (ammoId == 3)
             {
                 // Shell 3 is heavy and pierces: the goals within ammo3Raduis take on its
-                // velocity and it flies on.
-                foreach (var c in Physics.OverlapSphere(pos, ctrl.ammo3Raduis))
+                // velocity and it flies on. The touched goal is always among them.
+                List<GameObject> goals = goalsNear(obj, pos, ctrl.ammo3Raduis);
+                foreach (var g in goals)
                 {
-                    Rigidbody rgb = c.GetComponent<Rigidbody>();
-                    if (rgb != null && c.tag.StartsWith("xxtk_goal"))
+                    Rigidbody rgb = g.GetComponent<Rigidbody>();
+                    if (rgb != null)
                     {
                         rgb.velocity = body.velocity;
                     }
@@ -112,16 +113,9 @@ namespace HitBall
             }
             else if (ammoId == 5)
             {
-                // Shell 5 clears the goals within ammo5Raduis and goes.
-                List<GameObject> goals = new List<GameObject>();
-                foreach (var c in Physics.OverlapSphere(pos, ctrl.ammo5Raduis))
-                {
-                    GameObject g = c.gameObject;
-                    if (c.tag.StartsWith("xxtk_goal") && g.GetComponent<BattleAmmo5Clear>() == null && !goals.Contains(g))
-                    {
-                        goals.Add(g);
-                    }
-                }
+                // Shell 5 clears the goals within ammo5Raduis (the touched one too) and goes.
+                List<GameObject> goals = goalsNear(obj, pos, ctrl.ammo5Raduis);
+                goals.RemoveAll(g => g.GetComponent<BattleAmmo5Clear>() != null);
                 ctrl.doClearGoals(goals, transform);
                 showEffect("Effect_Ammo_5_dis", pos);
                 foreach (var g in goals)
@@ -131,6 +125,20 @@ namespace HitBall
                 GameCtrl.PlayShortSound("Sound_ammo5_disappearance");
                 endFlight();
             }
+        }
+
+        // The touched goal and the goals within radius of pos, each once.
+        private static List<GameObject> goalsNear(GameObject touched, Vector3 pos, float radius)
+        {
+            List<GameObject> goals = new List<GameObject> { touched };
+            foreach (var c in Physics.OverlapSphere(pos, radius))
+            {
+                if (c.tag.StartsWith("xxtk_goal") && !goals.Contains(c.gameObject))
+                {
+                    goals.Add(c.gameObject);
+                }
+            }
+            return goals;
         }
 
         private void hitGoal(GameObject obj, string tag)

@@ -423,7 +423,10 @@ namespace HitBall
                 if (t.outputTime >= d.output_interval)
                 {
                     t.outputTime -= d.output_interval;
-                    ulong g = (ulong)(d.output_gold * rate);
+                    // The part of a gold piece that the rate adds is carried to the next output.
+                    t.goldLeft += d.output_gold * (double)rate;
+                    ulong g = (ulong)t.goldLeft;
+                    t.goldLeft -= g;
                     total += g;
                     Dispatch("TANK_OUTPUT", new PlayerTankOutput { planeId = p, outputGold = g });
                 }

@@ -37,6 +37,8 @@ namespace HitBall
         public int unlockSeconds;
         // Seconds gathered towards the next output.
         internal float outputTime;
+        // Gold earned but not paid yet (under one piece).
+        internal double goldLeft;
 
         public PlayerTank(int tankId, TankState state, int unlockSeconds)
         {

@@ -142,9 +142,9 @@ namespace FairyGUI
         Mask,
         Below,
         Off,
-        One_OneMinusSrcAlpha,
         Custom1,
-        Custom2
+        Custom2,
+        Custom3
     }
 
     public static class ShaderConfig

@@ -186,7 +186,10 @@ public class BattleTests : GameTest
     [InlineData("en", true)]
     public void J24_VideoSkill_ConfirmedFirstInEnglish(string lang, bool asks)
     {
-        Do("click Main/MainUI/btnSet", "select Window/SettingWinUI/lang " + lang, "wait 1");
+        if (lang != SuperFramework.Languages.currLang)
+        {
+            Do("click Main/MainUI/btnSet", "select Window/SettingWinUI/lang " + lang, "wait 1");
+        }
         StartBattle();
         Do("click Main/BattleUI/btnSkill");
         Assert.Equal(asks, Show().Contains("ConfirmSkillWinUI"));
@@ -320,6 +323,10 @@ public class BattleTests : GameTest
             {
                 Assert.Equal(DataConfig.GetChapter(ChapterId()).fire_count, Ctrl.ammoTotal);
                 ClearChapter();
+            }
+            if (Show().Contains("NewLvChengWinUI"))
+            {
+                Do("click Window/NewLvChengWinUI/btnOK", "wait 1");
             }
             Do("click Window/BattleResultSuccWinUI/btnGet", "wait 1", "click Window/CongratulationWinUI/btnOK", "wait 2");
         }

@@ -226,8 +226,9 @@ namespace FairyGUI
             }
         }
 
-        // Stand-in's own (host input): true when a touch can reach the object: it is under GRoot and it
-        // and its ancestors are shown, touchable and enabled.
+        // Stand-in's own (host input): true when a touch can reach the object: it is under GRoot, it and
+        // its ancestors are shown, touchable and enabled, and no touchable graph covering the whole
+        // screen (a modal blocker) is drawn above it.
         public bool canTouch
         {
             get
@@ -240,11 +241,40 @@ namespace FairyGUI
                     }
                     if (o is GRoot)
                     {
-                        return true;
+                        bool above = false;
+                        return !BlockedAbove(GRoot.inst, ref above);
                     }
                 }
                 return false;
             }
+        }
+
+        // Walks the tree in drawing order; after this object, a shown, touchable full-screen graph blocks it.
+        bool BlockedAbove(GObject o, ref bool above)
+        {
+            if (o == this)
+            {
+                above = true;
+                return false;
+            }
+            if (!o.internalVisible || !o.touchable)
+            {
+                return false;
+            }
+            if (above && o is GGraph)
+            {
+                Vector2 p = o.LocalToGlobal(Vector2.zero);
+                return p.x <= 0 && p.y <= 0 && p.x + o.width >= GRoot.inst.width && p.y + o.height >= GRoot.inst.height;
+            }
+            GComponent com = o as GComponent;
+            for (int i = 0; com != null && i < com.numChildren; i++)
+            {
+                if (BlockedAbove(com.GetChildAt(i), ref above))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         // Stand-in's own (host input): a touch at a global point (default: the object's centre) sets

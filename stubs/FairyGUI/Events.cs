@@ -25,7 +25,6 @@ namespace FairyGUI
             this.owner = owner;
         }
 
-        public bool isEmpty { get { return callbacks.Count == 0; } }
 
         public void Add(EventCallback0 callback) { if (callback != null) callbacks.Add(callback); }
         public void Add(EventCallback1 callback) { if (callback != null) callbacks.Add(callback); }

@@ -232,15 +232,6 @@ namespace FairyGUI
             }
         }
 
-        // Plays the press (nothing to draw); with clickCall the click happens as a tap would do it.
-        public void FireClick(bool downEffect, bool clickCall = false)
-        {
-            if (clickCall)
-            {
-                SimulateClick();
-            }
-        }
-
         internal override void OnTap()
         {
             if (mode == ButtonMode.Check)

@@ -21,8 +21,6 @@ namespace FairyGUI
         public float posY { get; internal set; }
         public EventListener onScroll { get; private set; }
 
-        public void SetPosX(float value, bool ani = false) { owner.SetScroll(true, value); }
-        public void SetPosY(float value, bool ani = false) { owner.SetScroll(false, value); }
     }
 
     // Items sit one after another from 0 along x (layout "row") or y ("column", the default), in content
@@ -46,7 +44,6 @@ namespace FairyGUI
 
         public ScrollPane scrollPane { get; private set; }
         public float viewWidth { get { return width; } }
-        public float viewHeight { get { return height; } }
 
         internal override Vector2 scrollOffset { get { return new Vector2(scrollPane.posX, scrollPane.posY); } }
 

@@ -181,12 +181,6 @@ namespace FairyGUI
             return new GTweener(this, duration, t => rotation = s + (endValue - s) * t);
         }
 
-        public GTweener TweenFade(float endValue, float duration)
-        {
-            float s = alpha;
-            return new GTweener(this, duration, t => alpha = s + (endValue - s) * t);
-        }
-
         // Leaves its parent, stops its tweens and drops its display object.
         public virtual void Dispose()
         {

@@ -13,14 +13,14 @@ namespace FairyGUI
     public delegate void GTweenCallback();
     public delegate void GTweenCallback1(GTweener tweener);
 
-    // Moves a value from its start to its end over the duration (after the delay), then calls OnComplete once.
+    // Moves a value from its start to its end over the duration, then calls OnComplete once.
     public class GTweener
     {
         static readonly List<GTweener> active = new List<GTweener>();
 
         readonly float duration;
         readonly Action<float> apply;
-        float delay, elapsed;
+        float elapsed;
         EaseType ease = EaseType.QuadOut;
         GTweenCallback onComplete;
         GTweenCallback1 onComplete1;
@@ -38,7 +38,6 @@ namespace FairyGUI
         public object target { get; private set; }
 
         public GTweener SetEase(EaseType value) { ease = value; return this; }
-        public GTweener SetDelay(float value) { delay = value; return this; }
         public GTweener OnComplete(GTweenCallback callback) { onComplete = callback; return this; }
         public GTweener OnComplete(GTweenCallback1 callback) { onComplete1 = callback; return this; }
 
@@ -73,11 +72,7 @@ namespace FairyGUI
                     continue;
                 }
                 t.elapsed += dt;
-                if (t.elapsed < t.delay)
-                {
-                    continue;
-                }
-                float p = t.elapsed - t.delay >= t.duration - 1e-4f ? 1 : (t.elapsed - t.delay) / t.duration;
+                float p = t.elapsed >= t.duration - 1e-4f ? 1 : t.elapsed / t.duration;
                 t.apply(t.ease == EaseType.Linear ? p : p * (2 - p));
                 if (p >= 1)
                 {

@@ -292,13 +292,6 @@ namespace UnityEngine
             return co;
         }
 
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-
-        public void StopAllCoroutines()
-        {
-            foreach (var co in EngineHost.coroutines) if (co.owner == this) co.done = true;
-        }
-
         // Calls the named method (private too) after time seconds of scaled time.
         public void Invoke(string methodName, float time)
         {

@@ -65,15 +65,6 @@ namespace UnityEngine
         // Stand-in's own: Input.GetKeyDown(key) is true during the next frame only.
         public static void PressKey(KeyCode key) { keysPressed.Add(key); }
 
-        // Stand-in's own: OnApplicationFocus(focus) on all behaviours of active objects.
-        public static void SetFocus(bool focus)
-        {
-            foreach (var go in objects.ToArray())
-            {
-                if (go.activeInHierarchy) SendAll(go, "OnApplicationFocus", focus);
-            }
-        }
-
         // Stand-in's own: the contact the physics would report between two objects with enabled colliders;
         // OnTriggerEnter if either collider is a trigger, else OnCollisionEnter, each told about the other.
         public static void Contact(GameObject a, GameObject b)
@@ -285,7 +276,6 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1;
         public static float time { get { return (float)EngineHost.time; } }
         public static float unscaledTime { get { return (float)EngineHost.unscaledTime; } }
-        public static int frameCount { get { return EngineHost.frame; } }
     }
 
     public class YieldInstruction

@@ -9,7 +9,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public abstract class GameTest
+public abstract class GameTest : IDisposable
 {
     protected readonly string prefs = Path.Combine(Path.GetTempPath(), "hitball-test-" + Guid.NewGuid().ToString("N") + ".xml");
 
@@ -17,6 +17,11 @@ public abstract class GameTest
     {
         ResetStatics();
         GameHost.Start(prefs);
+    }
+
+    public void Dispose()
+    {
+        File.Delete(prefs);
     }
 
     // The game's static state as a new process has it: every static field of the game's assembly

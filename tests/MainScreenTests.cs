@@ -285,6 +285,7 @@ public class MainScreenTests : GameTest
     [InlineData(false, 5000, "1,0", "金币不足")]
     [InlineData(false, 999999, "1,1,1,1", "没有空余的停机位了")]
     [InlineData(true, 1000, "1,0", "钻石不足")]
+    [InlineData(true, 5, "1,1,1,1", "没有空余的停机位了")]
     [InlineData(false, 100, "1,0", null)]
     public void BuyChecksTellWhyNot(bool diamond, long price, string planes, string tip)
     {

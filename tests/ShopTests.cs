@@ -148,23 +148,6 @@ public class ShopTests : ShopGameTest
         Assert.False(On(SHOP + "tanks/list/ShopTankRow#1/btnPlay"));
     }
 
-    // Buying tells the player why not: no empty plane first, then not enough diamonds.
-    [Theory]
-    [InlineData("1,1", 51ul, false, "needMoreDiamond")]
-    [InlineData("1,1,1,1", 5ul, false, "needMorePlane")]
-    [InlineData("1,1", 50ul, true, null)]
-    public void DiamondBuyTips(string planes, ulong price, bool can, string tip)
-    {
-        Player(1, "planes", planes);
-        Assert.Equal(can, BuyTank.CheckCanDiamondBuy(price));
-        Do("wait 0.1");
-        Assert.Equal(tip != null, Show().Contains("TipFloatWinUI"));
-        if (tip != null)
-        {
-            Assert.Contains(GameStrings.Get(tip), Show());
-        }
-    }
-
     [Fact]
     public void TimeItemShopSellsGoldForDiamonds()
     {

@@ -133,11 +133,15 @@ public static class GameHost
                 GTextInput input = FindUI(arg) as GTextInput ?? throw new Exception(arg + " is no text input");
                 input.SimulateInput(a.Length > 2 ? a[2] : "");
                 return "";
+            case "scroll":
+                GList list = FindUI(arg) as GList ?? throw new Exception(arg + " is no list");
+                list.ScrollToView(int.Parse(Third(a), CultureInfo.InvariantCulture));
+                return "";
             case "contact":
                 EngineHost.Contact(FindScene(arg), FindScene(Third(a)));
                 return "";
             default:
-                throw new Exception("unknown command " + a[0] + " (show, click, touch, drag, select, type, key, contact, wait, quit)");
+                throw new Exception("unknown command " + a[0] + " (show, click, touch, drag, select, type, scroll, key, contact, wait, quit)");
         }
     }
 

@@ -137,6 +137,16 @@ public class ShopTests : ShopGameTest
         Assert.Equal("104", Text(SHOP + "tanks/list/ShopTankRow#0/btnGold"));
     }
 
+    // The items tab's seventh row, the speed card, is out of view until the list scrolls to it.
+    [Fact]
+    public void ShopSpeedCardAfterScroll()
+    {
+        Player(6);
+        Play("click Main/MainUI/btnShop", "click " + SHOP + "tabItems", "scroll " + SHOP + "items/list 6", "click " + SHOP + "items/list/ShopItemRow#5/btnDiamond");
+        Assert.Equal(40ul, Diamond);
+        Assert.Contains("生产率 200%", Show());
+    }
+
     [Fact]
     public void FreeTankByVideoOncePerDay()
     {

@@ -20,6 +20,8 @@ using GRichTextField = FairyGUI.GRichTextField;
 using GRoot = FairyGUI.GRoot;
 using GTextField = FairyGUI.GTextField;
 using GTextInput = FairyGUI.GTextInput;
+using PackageItem = FairyGUI.PackageItem;
+using ScrollPane = FairyGUI.ScrollPane;
 using Stage = FairyGUI.Stage;
 using Transition = FairyGUI.Transition;
 

@@ -50,11 +50,6 @@ namespace HitBall
             return value < v;
         }
 
-        public bool LitterThan(LargeNum other)
-        {
-            return value < other.value;
-        }
-
         public override string ToString()
         {
             return value.ToString();

@@ -28,14 +28,10 @@ namespace FairyGUI
 
         public void Add(EventCallback0 callback) { if (callback != null) callbacks.Add(callback); }
         public void Add(EventCallback1 callback) { if (callback != null) callbacks.Add(callback); }
-        public void Remove(EventCallback0 callback) { callbacks.Remove(callback); }
-        public void Remove(EventCallback1 callback) { callbacks.Remove(callback); }
         public void Set(EventCallback0 callback) { callbacks.Clear(); Add(callback); }
         public void Set(EventCallback1 callback) { callbacks.Clear(); Add(callback); }
-        public void Clear() { callbacks.Clear(); }
 
         public void Call() { Dispatch(owner, null); }
-        public void Call(object data) { Dispatch(owner, data); }
 
         internal void Dispatch(object initiator, object data)
         {

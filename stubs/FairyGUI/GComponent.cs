@@ -265,7 +265,6 @@ namespace FairyGUI
 
     public class GProgressBar : GComponent
     {
-        public double min;
         public double max = 100;
         public double value;
     }

@@ -89,8 +89,7 @@ namespace FairyGUI
         public void SetContentScaleFactor(int designResolutionX, int designResolutionY, UIContentScaler.ScreenMatchMode screenMatchMode)
         {
             float sx = (float)Screen.width / designResolutionX, sy = (float)Screen.height / designResolutionY;
-            float s = screenMatchMode == UIContentScaler.ScreenMatchMode.MatchWidth ? sx
-                : screenMatchMode == UIContentScaler.ScreenMatchMode.MatchHeight ? sy : Math.Min(sx, sy);
+            float s = Math.Min(sx, sy);
             SetSize(Screen.width / s, Screen.height / s);
         }
     }
@@ -104,9 +103,7 @@ namespace FairyGUI
     {
         public enum ScreenMatchMode
         {
-            MatchWidthOrHeight,
-            MatchWidth,
-            MatchHeight
+            MatchWidthOrHeight
         }
     }
 

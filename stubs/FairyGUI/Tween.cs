@@ -142,11 +142,6 @@ namespace FairyGUI
             Add(0, 1, callback, callbackParam);
         }
 
-        public bool Exists(TimerCallback callback)
-        {
-            return items.ContainsKey(callback);
-        }
-
         public void Remove(TimerCallback callback)
         {
             Item it;

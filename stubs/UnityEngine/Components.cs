@@ -63,7 +63,6 @@ namespace UnityEngine
         internal Collision(Collider other) { collider = other; }
 
         public Collider collider { get; private set; }
-        public GameObject gameObject { get { return collider.gameObject; } }
         public Transform transform { get { return collider.transform; } }
     }
 
@@ -131,7 +130,6 @@ namespace UnityEngine
         public Material() { }
 
         public void SetFloat(int nameID, float value) { floats[nameID] = value; }
-        public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
         public float GetFloat(int nameID) { float v; return floats.TryGetValue(nameID, out v) ? v : 0; }
         public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
     }
@@ -165,10 +163,9 @@ namespace UnityEngine
             get { return playing && clip != null && (loop || EngineHost.unscaledTime - startedAt < clip.length); }
         }
 
-        // Stand-in's own: the last clip given to PlayOneShot, the volume it got, and how many were played.
+        // Stand-in's own: the last clip given to PlayOneShot and the volume it got.
         public AudioClip lastOneShot { get; private set; }
         public float lastOneShotVolume { get; private set; }
-        public int oneShotCount { get; private set; }
 
         public void Play()
         {
@@ -183,7 +180,6 @@ namespace UnityEngine
             if (clip == null) return;
             lastOneShot = clip;
             lastOneShotVolume = volume * volumeScale;
-            oneShotCount++;
         }
     }
 }

@@ -31,12 +31,6 @@ namespace UnityEngine
         // Destroyed at the end of the frame (or of the next frame when called outside one).
         public static void Destroy(Object obj) { if (obj) EngineHost.destroyQueue.Add(obj); }
 
-        // Destroyed at the end of the frame in which t seconds of scaled time have passed.
-        public static void Destroy(Object obj, float t)
-        {
-            if (obj) EngineHost.destroyTimers.Add(new KeyValuePair<Object, double>(obj, EngineHost.time + t));
-        }
-
         public static void DestroyImmediate(Object obj)
         {
             if (!obj) return;
@@ -299,7 +293,6 @@ namespace UnityEngine
         }
 
         public void CancelInvoke() { EngineHost.invokes.RemoveAll(i => i.owner == this); }
-        public void CancelInvoke(string methodName) { EngineHost.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
     }
 
     public class Transform : Component

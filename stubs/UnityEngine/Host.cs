@@ -10,15 +10,10 @@ namespace UnityEngine
     // Stand-in's own: called by the host program, not by the engine's API.
     public static class EngineHost
     {
-        static string _resourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
         static string _prefsPath = Path.Combine(AppContext.BaseDirectory, "prefs.xml");
 
         // Stand-in's own: the folder Resources.Load reads.
-        public static string resourcesPath
-        {
-            get { return _resourcesPath; }
-            set { _resourcesPath = value; Resources.cache.Clear(); }
-        }
+        public static readonly string resourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 
         // Stand-in's own: the PlayerPrefs file; setting it reloads PlayerPrefs from that file.
         public static string prefsPath
@@ -41,7 +36,6 @@ namespace UnityEngine
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Invocation> invokes = new List<Invocation>();
         internal static readonly List<Object> destroyQueue = new List<Object>();
-        internal static readonly List<KeyValuePair<Object, double>> destroyTimers = new List<KeyValuePair<Object, double>>();
         internal static readonly List<ResourceRequest> requests = new List<ResourceRequest>();
         internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> keysPressed = new HashSet<KeyCode>();
@@ -120,13 +114,6 @@ namespace UnityEngine
                 LoadScene(name);
             }
 
-            foreach (var t in destroyTimers.ToArray())
-            {
-                if (t.Value > time + 1e-6) continue;
-                destroyTimers.Remove(t);
-                destroyQueue.Add(t.Key);
-            }
-
             pendingStart.RemoveAll(c => c.destroyed);
             foreach (var c in pendingStart.ToArray())
             {
@@ -189,7 +176,6 @@ namespace UnityEngine
             coroutines.Clear();
             invokes.Clear();
             destroyQueue.Clear();
-            destroyTimers.Clear();
             requests.Clear();
             keysPressed.Clear();
             keysDown.Clear();
@@ -274,8 +260,6 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float timeScale { get; set; } = 1;
-        public static float time { get { return (float)EngineHost.time; } }
-        public static float unscaledTime { get { return (float)EngineHost.unscaledTime; } }
     }
 
     public class YieldInstruction

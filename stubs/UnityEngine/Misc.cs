@@ -13,8 +13,6 @@ namespace UnityEngine
     public enum RuntimePlatform
     {
         WindowsPlayer = 2,
-        IPhonePlayer = 8,
-        Android = 11,
         LinuxPlayer = 13,
     }
 
@@ -40,7 +38,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
         Escape = 27,
     }
 
@@ -66,13 +63,10 @@ namespace UnityEngine.Rendering
         Zero = 0,
         One = 1,
         DstColor = 2,
-        SrcColor = 3,
-        OneMinusDstColor = 4,
         SrcAlpha = 5,
         OneMinusSrcColor = 6,
         DstAlpha = 7,
         OneMinusDstAlpha = 8,
-        SrcAlphaSaturate = 9,
         OneMinusSrcAlpha = 10,
     }
 }

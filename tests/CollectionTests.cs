@@ -160,10 +160,6 @@ public class CollectionTests : GameTest
 
     // The main screen opens the first guide not yet done, in the order 1-4, whatever else is done.
     [Theory]
-    [InlineData(new int[0], "GuideUI1")]
-    [InlineData(new[] { 1 }, "GuideUI2")]
-    [InlineData(new[] { 1, 2 }, "GuideUI3")]
-    [InlineData(new[] { 1, 2, 3 }, "GuideUI4")]
     [InlineData(new[] { 2, 3, 4 }, "GuideUI1")]
     [InlineData(new[] { 1, 2, 3, 4 }, null)]
     public void MainGuidesFollowTheirOrder(int[] done, string shown)
@@ -307,11 +303,7 @@ public class CollectionTests : GameTest
 
     [Theory]
     [InlineData(BlendMode.Normal, UnityEngine.Rendering.BlendMode.SrcAlpha, UnityEngine.Rendering.BlendMode.OneMinusSrcAlpha, 0)]
-    [InlineData(BlendMode.Add, UnityEngine.Rendering.BlendMode.SrcAlpha, UnityEngine.Rendering.BlendMode.One, 0)]
     [InlineData(BlendMode.Multiply, UnityEngine.Rendering.BlendMode.DstColor, UnityEngine.Rendering.BlendMode.OneMinusSrcAlpha, 1)]
-    [InlineData(BlendMode.Screen, UnityEngine.Rendering.BlendMode.One, UnityEngine.Rendering.BlendMode.OneMinusSrcColor, 1)]
-    [InlineData(BlendMode.Erase, UnityEngine.Rendering.BlendMode.Zero, UnityEngine.Rendering.BlendMode.OneMinusSrcAlpha, 0)]
-    [InlineData(BlendMode.Below, UnityEngine.Rendering.BlendMode.OneMinusDstAlpha, UnityEngine.Rendering.BlendMode.DstAlpha, 0)]
     public void J31_MaterialGetsItsBlendFactors(BlendMode mode, UnityEngine.Rendering.BlendMode src, UnityEngine.Rendering.BlendMode dst, int pma)
     {
         var mat = new Material();

@@ -2,8 +2,10 @@ using System;
 
 namespace HitBall
 {
-    // Buying tanks: the price buff lowers gold prices, each gold purchase of a tank raises its
-    // next price by TANK_PRICE_GROWTH.
+    /// <summary>
+    /// Buying tanks: the price buff lowers gold prices, each gold purchase of a tank raises its
+    /// next price by TANK_PRICE_GROWTH.
+    /// </summary>
     public static class BuyTank
     {
         public static float GetPriceRate()

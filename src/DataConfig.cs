@@ -6,7 +6,9 @@ using UnityEngine;
 
 namespace HitBall
 {
-    // A config row; every table is keyed by id.
+    /// <summary>
+    /// A config row; every table is keyed by id.
+    /// </summary>
     public class DORow
     {
         public int id;
@@ -56,14 +58,18 @@ namespace HitBall
         public int sub_level;
     }
 
-    // id is a level; chapters lists the fixed chapter id of each sub-level, e.g. "1,2,3,4,5".
+    /// <summary>
+    /// id is a level; chapters lists the fixed chapter id of each sub-level, e.g. "1,2,3,4,5".
+    /// </summary>
     public class DOFixedChapter : DORow
     {
         public string chapters;
     }
 
-    // id is the player level; exp is what this level needs to reach the next, the rewards are
-    // paid on reaching this level.
+    /// <summary>
+    /// id is the player level; exp is what this level needs to reach the next, the rewards are
+    /// paid on reaching this level.
+    /// </summary>
     public class DOPlayerLevel : DORow
     {
         public int exp;
@@ -95,7 +101,9 @@ namespace HitBall
         public float revenue_multiple;
     }
 
-    // id is the lowest best tank id the row applies to (used up to the next row's id).
+    /// <summary>
+    /// id is the lowest best tank id the row applies to (used up to the next row's id).
+    /// </summary>
     public class DORandomTank : DORow
     {
         public int randomTank_rate_1;
@@ -103,7 +111,9 @@ namespace HitBall
         public int randomTank_level_2;
     }
 
-    // Tank price buff level id: rate is the price multiplier.
+    /// <summary>
+    /// Tank price buff level id: rate is the price multiplier.
+    /// </summary>
     public class DOTankPriceBuff : DORow
     {
         public string icon;
@@ -112,7 +122,9 @@ namespace HitBall
         public string name { get { return string.Format(GameStrings.Get("fmtBuffPriceName"), (1 - rate) * 100); } }
     }
 
-    // Tank income buff level id: rate is the income added (0.1 = +10%).
+    /// <summary>
+    /// Tank income buff level id: rate is the income added (0.1 = +10%).
+    /// </summary>
     public class DOTankShouYiBuff : DORow
     {
         public string icon;
@@ -121,8 +133,10 @@ namespace HitBall
         public string name { get { return string.Format(GameStrings.Get("fmtBuffShouYiName"), rate * 100); } }
     }
 
-    // Game rules and the tables of Resources/HitballConfig.xml, loaded on first use: one element
-    // per row, the element name picks the table, attributes fill the row fields of that name.
+    /// <summary>
+    /// Game rules and the tables of Resources/HitballConfig.xml, loaded on first use: one element
+    /// per row, the element name picks the table, attributes fill the row fields of that name.
+    /// </summary>
     public static class DataConfig
     {
         public const int TANK_UNBOX_SECONDS = 10;

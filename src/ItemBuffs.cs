@@ -2,8 +2,10 @@ using System;
 
 namespace HitBall
 {
-    // A timed item: turning it on runs it for its duration (or extends it); PlayerData's clock
-    // counts it down. Name and desc come from the strings "(key)Name" and "(key)Desc".
+    /// <summary>
+    /// A timed item: turning it on runs it for its duration (or extends it); PlayerData's clock
+    /// counts it down. Name and desc come from the strings "(key)Name" and "(key)Desc".
+    /// </summary>
     public abstract class ItemBuff
     {
         readonly string key;
@@ -64,7 +66,9 @@ namespace HitBall
         }
     }
 
-    // Income item: +rate income (shown as gold rain) for 5 minutes.
+    /// <summary>
+    /// Income item: +rate income (shown as gold rain) for 5 minutes.
+    /// </summary>
     public class ItemBuffShouYi : ItemBuff
     {
         public static ItemBuffShouYi inst { get; internal set; }
@@ -84,7 +88,9 @@ namespace HitBall
         }
     }
 
-    // Speed item: tanks pay rateZengYi times as often for 5 minutes.
+    /// <summary>
+    /// Speed item: tanks pay rateZengYi times as often for 5 minutes.
+    /// </summary>
     public class ItemBuffZengYi : ItemBuff
     {
         public static ItemBuffZengYi inst { get; internal set; }

@@ -2,8 +2,10 @@ using System.Numerics;
 
 namespace HitBall
 {
-    // A non-negative whole number of any size (gold, diamonds), shown in a short form with a unit
-    // suffix: 999, 1.23K, 45.6M, then B, T, aa, ab ... az, ba ...
+    /// <summary>
+    /// A non-negative whole number of any size (gold, diamonds), shown in a short form with a unit
+    /// suffix: 999, 1.23K, 45.6M, then B, T, aa, ab ... az, ba ...
+    /// </summary>
     public class LargeNum
     {
         BigInteger value;

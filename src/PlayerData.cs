@@ -3,8 +3,10 @@ using System.Collections.Generic;
 
 namespace HitBall
 {
-    // The player's state: gold, diamonds, level, the tank grid and its income. Every change is
-    // saved through GameData at once and announced by an event.
+    /// <summary>
+    /// The player's state: gold, diamonds, level, the tank grid and its income. Every change is
+    /// saved through GameData at once and announced by an event.
+    /// </summary>
     public class PlayerData
     {
         public static PlayerData me { get; private set; }

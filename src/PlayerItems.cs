@@ -4,7 +4,9 @@ using System.Globalization;
 
 namespace HitBall
 {
-    // A count kept in the prefs for the current calendar day; it reads 0 on another day.
+    /// <summary>
+    /// A count kept in the prefs for the current calendar day; it reads 0 on another day.
+    /// </summary>
     class DailyCount
     {
         readonly string key;
@@ -30,8 +32,10 @@ namespace HitBall
         }
     }
 
-    // Shells: shell 1 is free, the others are bought with diamonds once a chapter and a tank
-    // level are reached.
+    /// <summary>
+    /// Shells: shell 1 is free, the others are bought with diamonds once a chapter and a tank
+    /// level are reached.
+    /// </summary>
     public class PlayerPaoDan
     {
         public class Info
@@ -102,7 +106,9 @@ namespace HitBall
         }
     }
 
-    // Battle maps, each open from its unlock_chapter finished chapters.
+    /// <summary>
+    /// Battle maps, each open from its unlock_chapter finished chapters.
+    /// </summary>
     public class PlayerLvCheng
     {
         public class Info
@@ -160,7 +166,9 @@ namespace HitBall
         }
     }
 
-    // Guides 1-4 on the main screen, in order, and guide 5 in battle.
+    /// <summary>
+    /// Guides 1-4 on the main screen, in order, and guide 5 in battle.
+    /// </summary>
     public class PlayerGuide
     {
         const int MAIN_GUIDES = 4;
@@ -196,7 +204,9 @@ namespace HitBall
         }
     }
 
-    // One sign-in per calendar day; after the last day of the table the cycle restarts.
+    /// <summary>
+    /// One sign-in per calendar day; after the last day of the table the cycle restarts.
+    /// </summary>
     public class PlayerSignIn
     {
         public static PlayerSignIn inst { get; internal set; }
@@ -226,7 +236,9 @@ namespace HitBall
         }
     }
 
-    // Lottery: CHOUJIANG_FREE_TIMES free spins a day, plus one per watched video.
+    /// <summary>
+    /// Lottery: CHOUJIANG_FREE_TIMES free spins a day, plus one per watched video.
+    /// </summary>
     public class PlayerChouJiang
     {
         public static PlayerChouJiang inst { get; internal set; }
@@ -252,7 +264,9 @@ namespace HitBall
         }
     }
 
-    // Free gold by video, TIMES a day: SECONDS of the grid's base income, at least 100 per level.
+    /// <summary>
+    /// Free gold by video, TIMES a day: SECONDS of the grid's base income, at least 100 per level.
+    /// </summary>
     public class PlayerFreeGold
     {
         const int TIMES = 3;
@@ -274,7 +288,9 @@ namespace HitBall
         }
     }
 
-    // Free diamonds by video, TIMES a day, more with the level.
+    /// <summary>
+    /// Free diamonds by video, TIMES a day, more with the level.
+    /// </summary>
     public class PlayerFreeDiamond
     {
         const int TIMES = 3;
@@ -294,7 +310,9 @@ namespace HitBall
         }
     }
 
-    // One free tank by video a day.
+    /// <summary>
+    /// One free tank by video a day.
+    /// </summary>
     public class PlayerFreeTank
     {
         public static PlayerFreeTank inst { get; internal set; }

@@ -9,7 +9,9 @@ namespace HitBall
         GoldBoxed,
     }
 
-    // Main-screen guide steps, in the order they are shown.
+    /// <summary>
+    /// Main-screen guide steps, in the order they are shown.
+    /// </summary>
     public enum GuideId
     {
         GUIDE01_MERGE = 1,
@@ -18,7 +20,9 @@ namespace HitBall
         GUIDE04_SELL = 4,
     }
 
-    // The value is the page of the "itemType" controller in the reward views.
+    /// <summary>
+    /// The value is the page of the "itemType" controller in the reward views.
+    /// </summary>
     public enum CongratulationItemType
     {
         GOLD,
@@ -29,7 +33,9 @@ namespace HitBall
         TANK,
     }
 
-    // A tank on a grid plane. unlockSeconds counts a box down to its opening.
+    /// <summary>
+    /// A tank on a grid plane. unlockSeconds counts a box down to its opening.
+    /// </summary>
     public class PlayerTank
     {
         public int tankId;
@@ -53,7 +59,9 @@ namespace HitBall
         }
     }
 
-    // Data of the "TANK_OUTPUT" event.
+    /// <summary>
+    /// Data of the "TANK_OUTPUT" event.
+    /// </summary>
     public class PlayerTankOutput
     {
         public int planeId;

@@ -138,7 +138,8 @@ namespace HitBall
         private int usingAmmoId;
         /// <summary>
         /// The ad-granted tank and shell ids are read and then cleared, so they last for one battle
-        /// only. Taking the max means an ad id wins only when it is larger than the owned id.
+        /// only. Taking the max means an ad tank wins only when it is larger than the owned id; an
+        /// ad shell wins over the owned one, as the shell picker shows it.
         /// </summary>
         private void Awake()
         {
@@ -148,7 +149,7 @@ namespace HitBall
             usingTankId = Mathf.Max(PlayerData.me.usingTankId_AD, PlayerData.me.usingTankId);
             PlayerData.me.ClearUsingTankId_AD();
 
-            usingAmmoId = Mathf.Max(PlayerPaoDan.inst.usingPaoDanId_AD, PlayerPaoDan.inst.usingPaoDanId);
+            usingAmmoId = PlayerPaoDan.inst.usingPaoDanId_AD > 0 ? PlayerPaoDan.inst.usingPaoDanId_AD : PlayerPaoDan.inst.usingPaoDanId;
             PlayerPaoDan.inst.ClearPaoDan_AD();
 
             // Gravity is a scene-wide setting. Shoot sets it again before each shot.
@@ -169,7 +170,7 @@ namespace HitBall
             List<string> sounds = new List<string>();
             sounds.Add("Sound_fire_ammo1");
             sounds.Add("Sound_fire_ammo2");
-            sounds.Add("Sound_fire_ammo2");
+            sounds.Add("Sound_fire_ammo3");
             sounds.Add("Sound_fire_ammo4");
             sounds.Add("Sound_fire_ammo5");
             sounds.Add("Sound_glassBreak");

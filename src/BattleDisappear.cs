@@ -36,9 +36,9 @@ namespace HitBall
         {
             if (isChangeScale)
             {
-                // The lerp factor grows with the duration, so a longer life also means a faster
-                // shrink per frame.
-                transform.localScale = Vector3.Lerp(transform.localScale, Vector3.zero, Time.deltaTime * durationDisapear);
+                // Each frame takes its share of the time left, so the scale reaches zero as the
+                // duration ends.
+                transform.localScale = Vector3.Lerp(transform.localScale, Vector3.zero, Time.deltaTime / (durationDisapear - times));
             }
             times += Time.deltaTime;
             if (times >= durationDisapear)

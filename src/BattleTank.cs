@@ -66,7 +66,7 @@ namespace HitBall
         {
             if(timeLeft > 0)
             {
-                timeLeft -= Time.deltaTime;
+                timeLeft = Mathf.Clamp(timeLeft - Time.deltaTime, 0, duration);
                 // The recoil offset falls linearly from back to zero over duration seconds.
                 var _pos = back * timeLeft / duration;
                 paoTong.localPosition = posPaoTong - _pos;

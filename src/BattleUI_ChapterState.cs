@@ -26,6 +26,7 @@ namespace HitBall
             stop = comp.GetTransition("stop");
             red = comp.GetTransition("red");
             green = comp.GetTransition("green");
+            currAnim = stop;
             stop.Play();
             isDone = false;
         }

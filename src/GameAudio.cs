@@ -282,11 +282,14 @@ namespace HitBall
 		}
 
 		/// <summary>
-		/// This ignores _isMute, so changing a scale while muted makes the tracked sources audible
-		/// again.
+		/// While muted the tracked sources stay silent; unmuting recomputes them.
 		/// </summary>
 		private void UpdateSoundVolume()
 		{
+			if (_isMute)
+			{
+				return;
+			}
 			foreach (AudioInfo info in audioList)
 			{
 				if (info.type == AudioType.Music)

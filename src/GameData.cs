@@ -44,7 +44,7 @@ namespace HitBall{
 		{
 			object value = null;
 			datas.TryGetValue(name, out value);
-			return (T)value;
+			return value == null ? default(T) : (T)value;
 		}
 
 		/// <summary>

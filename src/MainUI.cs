@@ -73,9 +73,9 @@ namespace HitBall
 
         void onClickStart() {
             EventManager.GetInstance.DispatchEvent("GUIDE_DONE", 1);
-            // The larger of the two ids is used, so an ad map (-1 when cleared) does not replace a
-            // valid normal choice.
-            int id = Mathf.Max(PlayerLvCheng.inst.usingId, PlayerLvCheng.inst.usingId_AD);
+            // A map lent by the ad (-1 when cleared) takes priority over the normally chosen one, as
+            // the map picker shows it.
+            int id = PlayerLvCheng.inst.usingId_AD > 0 ? PlayerLvCheng.inst.usingId_AD : PlayerLvCheng.inst.usingId;
             if (PlayerLvCheng.inst.isRandom) {
                 var allIds = PlayerLvCheng.inst.GetAllUnlock();
                 if (allIds.Count > 0) {
@@ -121,9 +121,8 @@ namespace HitBall
             }
 
             double offlineHours = s / 3600.0;
-            // Per-second base output scaled to a per-hour value; the product is uint and can
-            // overflow with a high output.
-            uint BaseOutputPerHour = PlayerData.me.GetAllTankBaseOutput() * 3600;
+            // Per-second base output scaled to a per-hour value.
+            ulong BaseOutputPerHour = (ulong)PlayerData.me.GetAllTankBaseOutput() * 3600;
             double offlineReward = 0;
             // Each tier pays for the hours that fall inside its [min_time, max_time] range, times
             // its multiplier. For example, 5 hours against a tier from 2 to 4 hours counts 2

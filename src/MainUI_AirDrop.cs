@@ -30,10 +30,16 @@ namespace HitBall
             GetChild("btn").onClick.Set(onClick);
 
             AddEventListener(EventCallBack.PLAYER_LEVEL_UP, onLevelUp);
-            // A drone still in flight when the screen is rebuilt reappears straight away.
+            // A drone still in flight when the screen is rebuilt reappears straight away; a running
+            // countdown goes on from the seconds already passed.
             if (isAppear)
             {
                 doAppear();
+            }
+            else if (secondsNextAppear > 0)
+            {
+                doDisappear();
+                doLoop(1, CheckForAppear);
             }
             else
             {
@@ -109,6 +115,7 @@ namespace HitBall
         {
             // Stops the countdown so a second appearance cannot start during the flight.
             clearTimer(CheckForAppear);
+            secondsNextAppear = 0;
             obj.xy = initPos;
             SetVisible(true);
             isAppear = true;

@@ -15,7 +15,7 @@ namespace HitBall
 		/// </summary>
 		List<ItemInfo> infos = new List<ItemInfo>();
 		/// <summary>
-		/// Starts true so nothing is buyable before onUIComlete reads the player's level.
+		/// Starts true so nothing is buyable before the player's level is read; each refresh reads it again.
 		/// </summary>
 		bool locked = true;
 
@@ -77,6 +77,7 @@ namespace HitBall
 		private void refreshList(object data = null)
 		{
 			infos.Clear();
+			locked = PlayerData.me.level < DataConfig.TIME_ITEM_NEED_LEVEL;
 			// Below the required level the list stays empty and numItems becomes zero.
 			if (PlayerData.me.level >= DataConfig.TIME_ITEM_NEED_LEVEL)
 			{

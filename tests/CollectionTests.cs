@@ -84,16 +84,22 @@ public class CollectionTests : GameTest
         Assert.Equal(finished >= 3 ? 3 : (int?)null, PlayerLvCheng.inst.GetTipUnlock()?.id);
     }
 
-    // The battle loads the video-lent map, unless random mode picks among the unlocked maps only.
+    // The battle loads the video-lent map and shell (over a chosen one of higher id too), unless
+    // random mode picks among the unlocked maps only.
     [Theory]
-    [InlineData(false, "Hitball_Battle3")]
-    [InlineData(true, "Hitball_Battle1")]
-    public void BattleLoadsLentMapOrRandomUnlockedOne(bool random, string scene)
+    [InlineData(false, 1, 3, "Hitball_Battle3")]
+    [InlineData(false, 3, 2, "Hitball_Battle2")]
+    [InlineData(true, 1, 3, "Hitball_Battle1")]
+    public void BattleLoadsLentMapAndShellOrRandomUnlockedMap(bool random, int usingId, int lentId, string scene)
     {
         PlayerLvCheng.inst.isRandom = random;
-        PlayerLvCheng.inst.usingId_AD = 3;
-        Do("click Main/MainUI/btnStart", "wait 3");
+        PlayerLvCheng.inst.usingId = usingId;
+        PlayerLvCheng.inst.usingId_AD = lentId;
+        PlayerPaoDan.inst.usingPaoDanId = usingId;
+        PlayerPaoDan.inst.usingPaoDanId_AD = lentId;
+        Do("click Main/MainUI/btnStart", "wait 3", "touch Main/BattleUI/shoot");
         Assert.Equal(scene, SceneManager.GetActiveScene().name);
+        Assert.Equal(lentId.ToString(), GameHost.FindScene("changjing/tank/paodanPos").transform.GetChild(0).name);
     }
 
     [Fact]
@@ -304,6 +310,7 @@ public class CollectionTests : GameTest
     [Theory]
     [InlineData(BlendMode.Normal, UnityEngine.Rendering.BlendMode.SrcAlpha, UnityEngine.Rendering.BlendMode.OneMinusSrcAlpha, 0)]
     [InlineData(BlendMode.Multiply, UnityEngine.Rendering.BlendMode.DstColor, UnityEngine.Rendering.BlendMode.OneMinusSrcAlpha, 1)]
+    [InlineData(BlendMode.One_OneMinusSrcAlpha, UnityEngine.Rendering.BlendMode.One, UnityEngine.Rendering.BlendMode.OneMinusSrcAlpha, 0)]
     public void J31_MaterialGetsItsBlendFactors(BlendMode mode, UnityEngine.Rendering.BlendMode src, UnityEngine.Rendering.BlendMode dst, int pma)
     {
         var mat = new Material();

@@ -194,21 +194,24 @@ public class MainScreenTests : GameTest
     }
 
     // Offline gold: each tier pays the hours inside it times its multiple (2 h x1, 2-8 h x0.5,
-    // 8-24 h x0.2, nothing beyond); quietly under 10 minutes or while a guide runs.
+    // 8-24 h x0.2, nothing beyond); quietly under 10 minutes or while a guide runs. Tank 21 (5M/s)
+    // pays past the uint range; its slack is the gold of the test's own milliseconds.
     [Theory]
     [InlineData(300, true, 1160)]
     [InlineData(18000, false, 50380)]
     [InlineData(108000, false, 118080)]
-    public void OfflineTiersPayQuietly(int secondsAway, bool guidesDone, long expected)
+    [InlineData(300, true, 1450000000, "21", 150000)]
+    public void OfflineTiersPayQuietly(int secondsAway, bool guidesDone, long expected, string planes = "1,1", long slack = 15)
     {
         if (guidesDone)
         {
             GuidesDone();
         }
+        GameData.SetString("planes", planes);
         GameData.SetString("online_time", DateTime.Now.AddSeconds(-secondsAway).Ticks.ToString());
         Restart();
         Assert.DoesNotContain("OfflineRewardWinUI", Show());
-        Assert.InRange((long)Gold - 500, expected - 1, expected + 15);
+        Assert.InRange((long)Gold - 500, expected - 1, expected + slack);
     }
 
     // Merge needs two equal open tanks below the top id; otherwise a swap (or a move to an empty plane).

@@ -166,13 +166,22 @@ public class RewardTests : ShopGameTest
     }
 
     // Untapped, the drone flies 20 s and comes back after appearAgains[0] = 30 s; below level 3 never.
+    // A main screen rebuilt (new language) during the countdown keeps the seconds already passed.
     [Theory]
-    [InlineData(3, true)]
-    [InlineData(2, false)]
-    public void AirDropSchedule(int level, bool flies)
+    [InlineData(3, true, false)]
+    [InlineData(2, false, false)]
+    [InlineData(3, true, true)]
+    public void AirDropSchedule(int level, bool flies, bool rebuilt)
     {
         Player(level);
-        Play("wait 62");
+        if (rebuilt)
+        {
+            Play("wait 40", "click Main/MainUI/btnSet", "select Window/SettingWinUI/lang en", "wait 21");
+        }
+        else
+        {
+            Play("wait 62");
+        }
         Assert.Equal(flies, On("Main/MainUI/uav"));
         Play("wait 21");
         Assert.False(On("Main/MainUI/uav"));

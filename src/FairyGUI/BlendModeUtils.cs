@@ -60,7 +60,7 @@ namespace FairyGUI
         new BlendFactor(UnityEngine.Rendering.BlendMode.Zero, UnityEngine.Rendering.BlendMode.SrcAlpha), //Blend.Mask
         new BlendFactor(UnityEngine.Rendering.BlendMode.OneMinusDstAlpha, UnityEngine.Rendering.BlendMode.DstAlpha), //Blend.Below
         new BlendFactor(UnityEngine.Rendering.BlendMode.One, UnityEngine.Rendering.BlendMode.Zero),
-        new BlendFactor(UnityEngine.Rendering.BlendMode.SrcAlpha, UnityEngine.Rendering.BlendMode.OneMinusSrcAlpha),
+        new BlendFactor(UnityEngine.Rendering.BlendMode.One, UnityEngine.Rendering.BlendMode.OneMinusSrcAlpha),
         new BlendFactor(UnityEngine.Rendering.BlendMode.SrcAlpha, UnityEngine.Rendering.BlendMode.OneMinusSrcAlpha),
         new BlendFactor(UnityEngine.Rendering.BlendMode.SrcAlpha, UnityEngine.Rendering.BlendMode.OneMinusSrcAlpha),
         };

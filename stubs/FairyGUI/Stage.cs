@@ -139,9 +139,9 @@ namespace FairyGUI
         Mask,
         Below,
         Off,
+        One_OneMinusSrcAlpha,
         Custom1,
-        Custom2,
-        Custom3
+        Custom2
     }
 
     public static class ShaderConfig

@@ -1,4 +1,4 @@
-// Battle jobs (J20-J26) and the rules they rest on: chapter choice, perfect streak, ammo floor, revive,
+// Battle jobs and the rules they rest on: chapter choice, perfect streak, ammo floor, revive,
 // skill energy, and when a chapter is decided. The engine stand-in has no physics, so the tests deliver
 // the contacts it would report (a goal on the ground, a shell on a goal) as the `contact` command does.
 using System.Linq;
@@ -78,7 +78,7 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void J20_StartBattle_LoadingThenChapterWithAmmo()
+    public void StartBattle_LoadingThenChapterWithAmmo()
     {
         PlayerLvCheng.inst.usingId = 2;
         GameHost.FindUI("Main/MainUI/btnStart").SimulateClick();
@@ -95,7 +95,7 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void J21_Shoot_TankTurnsShellFliesAmmoCountsDown()
+    public void Shoot_TankTurnsShellFliesAmmoCountsDown()
     {
         StartBattle();
         EngineHost.mousePosition = new Vector3(100, 700, 0);
@@ -117,7 +117,7 @@ public class BattleTests : GameTest
     [Theory]
     [InlineData("btnGet", 60)]
     [InlineData("btnPlay", 80)]
-    public void J22_ClearFiveSubLevels_DiamondsNewMapAndBackToMain(string button, int diamonds)
+    public void ClearFiveSubLevels_DiamondsNewMapAndBackToMain(string button, int diamonds)
     {
         StartBattle();
         for (int sub = 1; sub <= 4; sub++)
@@ -144,7 +144,7 @@ public class BattleTests : GameTest
     [Theory]
     [InlineData("btnBack", "MainUI [com]")]
     [InlineData("btnPlay", "ChouJiangWinUI")]
-    public void J23_FailChapter_ReviveByVideoThenFailWindow(string button, string shown)
+    public void FailChapter_ReviveByVideoThenFailWindow(string button, string shown)
     {
         StartBattle();
         ShootAll();
@@ -163,7 +163,7 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void J24_FullEnergy_FiresSkillShellThatSwallowsGoals()
+    public void FullEnergy_FiresSkillShellThatSwallowsGoals()
     {
         GameData.SetInt("skillEnergy", 100);
         StartBattle();
@@ -184,7 +184,7 @@ public class BattleTests : GameTest
     [Theory]
     [InlineData("cn", false)]
     [InlineData("en", true)]
-    public void J24_VideoSkill_ConfirmedFirstInEnglish(string lang, bool asks)
+    public void VideoSkill_ConfirmedFirstInEnglish(string lang, bool asks)
     {
         if (lang != SuperFramework.Languages.currLang)
         {
@@ -204,7 +204,7 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void J25_Pause_StopsTimeThenResumeOrBack()
+    public void Pause_StopsTimeThenResumeOrBack()
     {
         StartBattle();
         Do("touch Main/BattleUI/shoot", "click Main/BattleUI/btnPause", "wait 10");
@@ -220,7 +220,7 @@ public class BattleTests : GameTest
 
     // Level 1, sub-level 2 is chapter 3: bomb1 sets off bomb2, whose blast reaches wood3.
     [Fact]
-    public void J26_BombChain_RemovesBombsAndPushesGoals()
+    public void BombChain_RemovesBombsAndPushesGoals()
     {
         StartBattle();
         ClearChapter();
@@ -234,7 +234,7 @@ public class BattleTests : GameTest
 
     // The test panel's chapter 2 holds a glass goal and a gate (kqq), which the next shot clears.
     [Fact]
-    public void J26_ShotClearsGate_ShellBreaksGlass()
+    public void ShotClearsGate_ShellBreaksGlass()
     {
         HitBall.GameTest.isEnabled = true;
         HitBall.GameTest.SaveSelectedChapter(true, 2);
@@ -253,7 +253,7 @@ public class BattleTests : GameTest
     [InlineData(2, "Effect_Ammo_2_explosion(Clone)")]
     [InlineData(4, "4/2")]
     [InlineData(5, "Effect_Ammo_5_dis2(Clone)")]
-    public void J26_Shells245(int ammo, string seen)
+    public void Shells245(int ammo, string seen)
     {
         PlayerPaoDan.inst.usingPaoDanId = ammo;
         StartBattle();

@@ -1,4 +1,4 @@
-// Jobs J13, J14, J18, J19, J27-J31: maps, tanks and shells, guides, exit prompt, ads, test panel, FPS,
+// Jobs of maps, tanks and shells, guides, exit prompt, ads, test panel, FPS,
 // audio and blend modes, each run from the start; then the rules they rest on.
 using System;
 using System.IO;
@@ -55,7 +55,7 @@ public class CollectionTests : GameTest
     }
 
     [Fact]
-    public void J13_MapsTryByVideoUseAndRandom()
+    public void MapsTryByVideoUseAndRandom()
     {
         const string win = "Window/LvChengWinUI/";
         Do("click Main/MainUI/btnsRightTop/btnLvCheng", "wait 1");
@@ -103,7 +103,7 @@ public class CollectionTests : GameTest
     }
 
     [Fact]
-    public void J14_ShellTipUnlockUseAndTankTryByVideo()
+    public void ShellTipUnlockUseAndTankTryByVideo()
     {
         GameData.SetInt("unlock_tank", 3);
         PlayerData.me.finishChapter = 1;
@@ -144,7 +144,7 @@ public class CollectionTests : GameTest
     }
 
     [Fact]
-    public void J18_GuidesOpenInOrderAndCloseWhenDone()
+    public void GuidesOpenInOrderAndCloseWhenDone()
     {
         Assert.Equal("GuideUI1", Guide());
         Do("click Main/MainUI/btnStart", "wait 3");
@@ -176,7 +176,7 @@ public class CollectionTests : GameTest
     }
 
     [Fact]
-    public void J19_EscapeAsksBeforeQuitting()
+    public void EscapeAsksBeforeQuitting()
     {
         Do("key escape");
         Assert.DoesNotContain("TipExitGameWinUI", Show());
@@ -193,7 +193,7 @@ public class CollectionTests : GameTest
     }
 
     [Fact]
-    public void J27_VideoButtonShowsWhenReadyAndRewardsItsOwnVideo()
+    public void VideoButtonShowsWhenReadyAndRewardsItsOwnVideo()
     {
         TextWriter stdout = Console.Out;
         var log = new StringWriter();
@@ -241,7 +241,7 @@ public class CollectionTests : GameTest
     }
 
     [Fact]
-    public void J28_TestPanelAddsDiamondsAndChoosesTheChapter()
+    public void TestPanelAddsDiamondsAndChoosesTheChapter()
     {
         RestartWith(() => HitBall.GameTest.isEnabled = true);
         const string win = "Top/TestWinUI/";
@@ -274,7 +274,7 @@ public class CollectionTests : GameTest
     }
 
     [Fact]
-    public void J29_FpsShownInBattle()
+    public void FpsShownInBattle()
     {
         RestartWith(() => GameCtrl.isFpsToolEnabled = true);
         Do("click Main/MainUI/btnStart", "wait 3");
@@ -282,7 +282,7 @@ public class CollectionTests : GameTest
     }
 
     [Fact]
-    public void J30_MusicPerSceneAndShortSounds()
+    public void MusicPerSceneAndShortSounds()
     {
         Assert.Equal("bgm", Music());
         Do("click Main/MainUI/btnStart", "wait 3", "touch Main/BattleUI/shoot", "wait 0.5");
@@ -311,7 +311,7 @@ public class CollectionTests : GameTest
     [InlineData(BlendMode.Normal, UnityEngine.Rendering.BlendMode.SrcAlpha, UnityEngine.Rendering.BlendMode.OneMinusSrcAlpha, 0)]
     [InlineData(BlendMode.Multiply, UnityEngine.Rendering.BlendMode.DstColor, UnityEngine.Rendering.BlendMode.OneMinusSrcAlpha, 1)]
     [InlineData(BlendMode.One_OneMinusSrcAlpha, UnityEngine.Rendering.BlendMode.One, UnityEngine.Rendering.BlendMode.OneMinusSrcAlpha, 0)]
-    public void J31_MaterialGetsItsBlendFactors(BlendMode mode, UnityEngine.Rendering.BlendMode src, UnityEngine.Rendering.BlendMode dst, int pma)
+    public void MaterialGetsItsBlendFactors(BlendMode mode, UnityEngine.Rendering.BlendMode src, UnityEngine.Rendering.BlendMode dst, int pma)
     {
         var mat = new Material();
         BlendModeUtils.Apply(mat, mode);

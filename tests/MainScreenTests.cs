@@ -1,4 +1,4 @@
-// Main screen jobs J1-J8 (start, income, merge, move/swap, sell, quick-buy, gift boxes, offline
+// Main screen jobs (start, income, merge, move/swap, sell, quick-buy, gift boxes, offline
 // reward) and the rules they rest on.
 using System;
 using System.Collections.Generic;
@@ -53,7 +53,7 @@ public class MainScreenTests : GameTest
     }
 
     [Fact]
-    public void J1_StartShowsPlayerStateGridAndButtons()
+    public void StartShowsPlayerStateGridAndButtons()
     {
         string s = Show();
         Assert.Matches("coin \\[label\\] \"500\"[\\s\\S]*diam \\[label\\] \"50\"", s);
@@ -67,7 +67,7 @@ public class MainScreenTests : GameTest
     }
 
     [Fact]
-    public void J2_TanksEarnGoldAndStateSurvivesRestart()
+    public void TanksEarnGoldAndStateSurvivesRestart()
     {
         Do("click Main/MainUI/buyTank");
         ulong g0 = Gold;
@@ -82,7 +82,7 @@ public class MainScreenTests : GameTest
     }
 
     [Fact]
-    public void J3_MergeOpensNewTankWinThenLevelsUp()
+    public void MergeOpensNewTankWinThenLevelsUp()
     {
         Drag(1, ToPlane(2));
         Do("wait 1");
@@ -111,7 +111,7 @@ public class MainScreenTests : GameTest
     }
 
     [Fact]
-    public void J4_TankMovesToEmptySlotOrSwaps()
+    public void TankMovesToEmptySlotOrSwaps()
     {
         Setup("1,2");
         Drag(1, ToPlane(2));
@@ -124,7 +124,7 @@ public class MainScreenTests : GameTest
     }
 
     [Fact]
-    public void J5_SellingTheBestTankAsksFirst()
+    public void SellingTheBestTankAsksFirst()
     {
         Drag(1, "Main/MainUI/sell");
         Assert.Contains("level [text] \"Lv.1\"", Show());
@@ -139,7 +139,7 @@ public class MainScreenTests : GameTest
     }
 
     [Fact]
-    public void J6_QuickBuyLandsTankAndIsDisabledWithoutGold()
+    public void QuickBuyLandsTankAndIsDisabledWithoutGold()
     {
         Do("click Main/MainUI/buyTank");
         Assert.Equal("1,1,1,0", Grid());
@@ -152,7 +152,7 @@ public class MainScreenTests : GameTest
     }
 
     [Fact]
-    public void J7_GiftBoxAppearsAndOpensOnClickOrTimer()
+    public void GiftBoxAppearsAndOpensOnClickOrTimer()
     {
         UnityEngine.Random.InitState(7);
         int plane = 0;
@@ -178,7 +178,7 @@ public class MainScreenTests : GameTest
     }
 
     [Fact]
-    public void J8_LongAbsenceOpensOfflineRewardAndVideoTriplesIt()
+    public void LongAbsenceOpensOfflineRewardAndVideoTriplesIt()
     {
         GuidesDone();
         GameData.SetString("online_time", DateTime.Now.AddSeconds(-1800).Ticks.ToString());

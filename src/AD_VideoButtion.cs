@@ -160,12 +160,12 @@ namespace HitBall
         /// </summary>
         private void ShowEffect(string effectName)
         {
-            GameObject fuhuo = GameObject.Instantiate(Resources.Load<GameObject>("hitball/effects/" + effectName));
-            fuhuo.transform.localScale = Vector3.one * 100;
+            GameObject effectObj = GameObject.Instantiate(Resources.Load<GameObject>("hitball/effects/" + effectName));
+            effectObj.transform.localScale = Vector3.one * 100;
             GGraph graph = GetChild("effect").asGraph;
             graph.visible = false;
             graph.displayObject.Dispose();
-            graph.SetNativeObject(new GoWrapper(fuhuo));
+            graph.SetNativeObject(new GoWrapper(effectObj));
             graph.visible = true;
         }
     }

@@ -608,7 +608,7 @@ namespace HitBall
         /// give 0.1 s and 0.3 s, so the start delays are 0 and 0.2.
         /// </summary>
         public void doClearGoals(List<GameObject> objs, Transform center){
-            float maxTime = -1;
+            float minTime = -1;
 
             // 1 算延迟时间
             List<float> lsTime = new List<float>();
@@ -616,15 +616,15 @@ namespace HitBall
                 var dist = Vector3.Distance(i.transform.position, center.position);
                 var _time = this.ammo5ClearTime * dist / this.ammo5Raduis;
                 lsTime.Add(_time);
-                if(maxTime < 0 || maxTime > _time)
+                if(minTime < 0 || minTime > _time)
                 {
-                    maxTime = _time;
+                    minTime = _time;
                 }
             }
             // 2 执行延迟削弱
             for(int i = 0; i < objs.Count; i++)
             {
-                objs[i].AddComponent<BattleAmmo5Clear>().SetStartDelay(lsTime[i] - maxTime, 0);
+                objs[i].AddComponent<BattleAmmo5Clear>().SetStartDelay(lsTime[i] - minTime, 0);
             }
         }
         //== 开启之门 ===============================

@@ -87,17 +87,17 @@ namespace HitBall
         private void onChapterVictory(object o = null)
         {
             GameCtrl.PlayShortSound("Sound_victory");
-            GameObject fuhuo = GameObject.Instantiate(Resources.Load<GameObject>("hitball/effects_battle/Effect_Victory"),
+            GameObject effectObj = GameObject.Instantiate(Resources.Load<GameObject>("hitball/effects_battle/Effect_Victory"),
                 null);
-            fuhuo.transform.localPosition = new Vector3(0, 0, 800);
-            fuhuo.transform.localEulerAngles = new Vector3(0, 0, 0);
-            fuhuo.transform.localScale = Vector3.one * 90;
-            fuhuo.AddComponent<BattleDisappear>().SetChangeScale(false);
+            effectObj.transform.localPosition = new Vector3(0, 0, 800);
+            effectObj.transform.localEulerAngles = new Vector3(0, 0, 0);
+            effectObj.transform.localScale = Vector3.one * 90;
+            effectObj.AddComponent<BattleDisappear>().SetChangeScale(false);
             GGraph graph = this.GetChild("effect").asGraph;
             // The graph's placeholder display object is disposed before the 3D effect is wrapped
             // into it.
             graph.displayObject.Dispose();
-            graph.SetNativeObject(new GoWrapper(fuhuo));
+            graph.SetNativeObject(new GoWrapper(effectObj));
         }
 
         private void onShoot()

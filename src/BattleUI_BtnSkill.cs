@@ -161,14 +161,14 @@ namespace HitBall
             energy.fillAmount = fillAmount;
             if (effectStart && fillAmount >= 1)
             {
-                GameObject fuhuo = GameObject.Instantiate(
+                GameObject effectObj = GameObject.Instantiate(
                     Resources.Load<GameObject>("hitball/effects/Effect_tankAtBirth"), null);
-                fuhuo.transform.localPosition = new Vector3(0, 0, 1000);
-                fuhuo.transform.localScale = Vector3.one * 80;
+                effectObj.transform.localPosition = new Vector3(0, 0, 1000);
+                effectObj.transform.localScale = Vector3.one * 80;
                 effect.SetPivot(0.5f, 0.5f);
 
                 effect.displayObject.Dispose();
-                effect.SetNativeObject(new GoWrapper(fuhuo));
+                effect.SetNativeObject(new GoWrapper(effectObj));
                 effect.visible = true;
             }
         }
@@ -201,13 +201,13 @@ namespace HitBall
 
         private void showSkillEffect()
         {
-            GameObject fuhuo = GameObject.Instantiate(
+            GameObject effectObj = GameObject.Instantiate(
                     Resources.Load<GameObject>("hitball/effects_battle/Effect_Skill_button"), null);
-                fuhuo.transform.localPosition = new Vector3(0, 0, 1000);
-                fuhuo.transform.localScale = Vector3.one * 90;
+                effectObj.transform.localPosition = new Vector3(0, 0, 1000);
+                effectObj.transform.localScale = Vector3.one * 90;
 
                 effect.displayObject.Dispose();
-                effect.SetNativeObject(new GoWrapper(fuhuo));
+                effect.SetNativeObject(new GoWrapper(effectObj));
                 effect.visible = true;
         }
     }

@@ -57,14 +57,14 @@ namespace HitBall
 
         public void LastChapterAnim(GObject obj, Callback callback)
         {
-            float ty = 0.5f;
+            float duration = 0.5f;
             // Converts this marker's position into obj's parent coordinates, so obj flies onto the
             // marker.
             Vector2 pos = obj.parent.GlobalToLocal(comp.parent.LocalToGlobal(comp.position));
             Vector2 size = comp.size;
-            obj.TweenMove(pos, ty);
+            obj.TweenMove(pos, duration);
             // Once it arrives, obj hides, the callback runs, and this marker is set to doing.
-            obj.TweenResize(size, ty).OnComplete(delegate()
+            obj.TweenResize(size, duration).OnComplete(delegate()
             {
                 obj.visible = false;
                 callback?.Invoke();

@@ -122,34 +122,34 @@ namespace HitBall
         private int randomItemId()
         {
             float r = UnityEngine.Random.Range(0f, 100f);
-            float pp = 1;
-            if (r < pp)
+            float threshold = 1;
+            if (r < threshold)
             {
                 return 6;
             }
-            pp += 2;
-            if (r < pp)
+            threshold += 2;
+            if (r < threshold)
             {
                 return 4;
             }
-            pp += 2;
-            if (r < pp)
+            threshold += 2;
+            if (r < threshold)
             {
                 return 1;
             }
-            pp += 30;
-            if (r < pp)
+            threshold += 30;
+            if (r < threshold)
             {
                 return 2;
             }
-            pp += 30;
-            if (r < pp)
+            threshold += 30;
+            if (r < threshold)
             {
                 return 5;
             }
             // The last branch returns 3 no matter what, so this addition has no effect on the
             // result.
-            pp += 35;
+            threshold += 35;
             return 3;
         }
 

@@ -60,11 +60,11 @@ namespace HitBall
 			
 			// Tutorial limits: during the new-tank step selling is blocked and only merging is
 			// allowed; during the sell step merging is blocked.
-			bool guideStep1 = MainUI_Guide.guideNow == (int)GuideId.GUIDE03_NEW_TANK;
-			bool guideStep2 = MainUI_Guide.guideNow == (int)GuideId.GUIDE04_SELL;
-			bool canSell = !guideStep1;
-			bool canMerge = !guideStep2;
-			bool canChange = !guideStep1 && !guideStep2;
+			bool isGuideNewTank = MainUI_Guide.guideNow == (int)GuideId.GUIDE03_NEW_TANK;
+			bool isGuideSell = MainUI_Guide.guideNow == (int)GuideId.GUIDE04_SELL;
+			bool canSell = !isGuideNewTank;
+			bool canMerge = !isGuideSell;
+			bool canChange = !isGuideNewTank && !isGuideSell;
 			
 			
 			Vector2 tankCenter = tank.tank.parent.LocalToGlobal(tank.tank.xy)+tank.tank.size/2;

@@ -170,7 +170,7 @@ namespace HitBall
             DOTank to = DataConfig.GetTank(PlayerData.me.unlockTankId);
             int golds = to.unlock_buy_gold_level;
             int diamonds = to.unlock_buy_diamond_level;
-            int freeTankDiamond = to.freeTank_video;
+            int freeTankId = to.freeTank_video;
 
             infos.Clear();
             for (int i = 1; i <= listItems.Count; i++)
@@ -193,7 +193,7 @@ namespace HitBall
                 info.buyUseDiamond = !info.buyUseGold && to.id <= diamonds;
                 // Only the tank set by freeTank_video can be free, and only while PlayerFreeTank
                 // is unlocked.
-                info.mustPlay = to.id == freeTankDiamond && !PlayerFreeTank.inst.isLocked();
+                info.mustPlay = to.id == freeTankId && !PlayerFreeTank.inst.isLocked();
 
                 infos.Add(info);
             }

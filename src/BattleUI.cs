@@ -103,7 +103,7 @@ namespace HitBall
         private void onShoot()
         {
             // Sends guide id 5 as done on every shot, which ends the shooting guide.
-            DispatchEvent("GUIDE_DONE", 5);
+            DispatchEvent("GUIDE_DONE", PlayerGuide.BATTLE_GUIDE);
             Vector2 globalPos = Stage.inst.touchPosition;
             BattleCtrl.inst.Shoot(globalPos);
         }

@@ -39,7 +39,7 @@ namespace HitBall
             guideNow = PlayerGuide.inst.GetNextGuideBattle();
             switch (guideNow)
             {
-                case 5:
+                case PlayerGuide.BATTLE_GUIDE:
                     new GuideUI5(battleUI);
                     break;
                 default:

@@ -207,7 +207,7 @@ namespace HitBall
 
             // The tank prize is held back until guide step 3 is done, and prize 5 is given in its
             // place. This changes the real odds: 5 becomes 65% and 3 becomes 0% until then.
-            if (itemId == 3 && PlayerGuide.inst.isGuideDone(3) == false)
+            if (itemId == 3 && PlayerGuide.inst.isGuideDone((int)GuideId.GUIDE03_NEW_TANK) == false)
             {
                 Debug.Log("没有完成引导合并，不给坦克");
                 itemId = 5;

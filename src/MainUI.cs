@@ -72,7 +72,7 @@ namespace HitBall
         }
 
         void onClickStart() {
-            EventManager.GetInstance.DispatchEvent("GUIDE_DONE", 1);
+            EventManager.GetInstance.DispatchEvent("GUIDE_DONE", (int)GuideId.GUIDE01_START_BATTLE);
             // A map lent by the ad (-1 when cleared) takes priority over the normally chosen one, as
             // the map picker shows it.
             int id = PlayerLvCheng.inst.usingId_AD > 0 ? PlayerLvCheng.inst.usingId_AD : PlayerLvCheng.inst.usingId;

@@ -33,7 +33,7 @@ namespace HitBall
                 // change.
                 refresh();
             }
-            EventManager.GetInstance.DispatchEvent("GUIDE_DONE", 2);
+            EventManager.GetInstance.DispatchEvent("GUIDE_DONE", (int)GuideId.GUIDE02_BUY_TANK);
         }
 
         void checkEnabled(object _data =null)

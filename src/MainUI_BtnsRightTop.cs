@@ -24,7 +24,7 @@ namespace HitBall
 		void autoShowSignWin(object o = null) {
 			// Opens sign-in automatically only once, only when today's sign-in is not done and
 			// guide step 4 is finished.
-			if (!SignWin.showed && !PlayerSignIn.inst.signedToday && PlayerGuide.inst.isGuideDone(4)) {
+			if (!SignWin.showed && !PlayerSignIn.inst.signedToday && PlayerGuide.inst.isGuideDone((int)GuideId.GUIDE04_SELL)) {
 				new SignWin();
 			}
 		}

@@ -30,12 +30,12 @@ namespace HitBall
 				int step=(int)o;
 				
 				PlayerGuide.inst.SetGuideDone(step);
-				// After the new-tank and merge steps the next guide is not opened here; a later
+				// After the new-tank and start-battle steps the next guide is not opened here; a later
 				// GUIDE_NEXT event opens it.
 				if(step==(int)GuideId.GUIDE03_NEW_TANK){
 					return;
 				}
-				if(step==(int)GuideId.GUIDE01_MERGE){
+				if(step==(int)GuideId.GUIDE01_START_BATTLE){
 					return;
 				}
 			}
@@ -46,10 +46,10 @@ namespace HitBall
 		{
 			guideNow=PlayerGuide.inst.GetNextGuideMain();
 			switch(guideNow){
-				case (int)GuideId.GUIDE01_MERGE:
+				case (int)GuideId.GUIDE01_START_BATTLE:
 					new GuideUI1(mainUI);
 					return;
-				case (int)GuideId.GUIDE02_UNBOX:
+				case (int)GuideId.GUIDE02_BUY_TANK:
 					new GuideUI2(mainUI);
 					return;
 				case (int)GuideId.GUIDE03_NEW_TANK:

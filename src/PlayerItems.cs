@@ -172,7 +172,7 @@ namespace HitBall
     public class PlayerGuide
     {
         const int MAIN_GUIDES = 4;
-        const int BATTLE_GUIDE = 5;
+        public const int BATTLE_GUIDE = 5;
 
         public static PlayerGuide inst { get; internal set; }
 

@@ -14,8 +14,8 @@ namespace HitBall
     /// </summary>
     public enum GuideId
     {
-        GUIDE01_MERGE = 1,
-        GUIDE02_UNBOX = 2,
+        GUIDE01_START_BATTLE = 1,
+        GUIDE02_BUY_TANK = 2,
         GUIDE03_NEW_TANK = 3,
         GUIDE04_SELL = 4,
     }

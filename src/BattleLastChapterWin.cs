@@ -8,12 +8,12 @@ namespace HitBall
 		public BattleLastChapterWin(BattleUI_ChapterState chapterInfo)
 		{
 			this.chapterInfo = chapterInfo;
-			createUI("HitBall", "BattleLastChapterWinUI", new Callback(onUIComlete), false, false, false);
+			createUI("HitBall", "BattleLastChapterWinUI", onUIComlete, false, false, false);
 		}
 
 		public void onUIComlete()
 		{
-			view.GetTransition("show").Play(new PlayCompleteCallback(startAnim));
+			view.GetTransition("show").Play(startAnim);
 		}
 
 		/// <summary>

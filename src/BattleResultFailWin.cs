@@ -10,7 +10,7 @@ namespace HitBall
 		{
 			// The final callback shows the native ad and fires after the open. onUIComlete creates
 			// it first.
-			createUI("HitBall", "BattleResultFailWinUI", new Callback(onUIComlete), true, true, true, new Callback(showAd));
+			createUI("HitBall", "BattleResultFailWinUI", onUIComlete, true, true, true, showAd);
 		}
 
         AD_YuanSheng adYansheng;

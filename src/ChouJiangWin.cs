@@ -107,7 +107,7 @@ namespace HitBall
             btnBuy.title = CHOUJIANG_PRICE.ToString();
             // The buy button is disabled while the diamond balance is below the price, so
             // onClickBuy is only reachable when the player can pay.
-            btnBuy.enabled = !PlayerData.me.diamond.LitterThan((ulong)CHOUJIANG_PRICE);
+            btnBuy.enabled = !PlayerData.me.diamond.LitterThan(CHOUJIANG_PRICE);
 
             // Page 1 of this controller is shown while a spin is running; reset() switches it back
             // to 0.
@@ -159,7 +159,7 @@ namespace HitBall
             // clicked.
             doGo(() =>
             {
-                PlayerData.me.DelDiamond((ulong)CHOUJIANG_PRICE);
+                PlayerData.me.DelDiamond(CHOUJIANG_PRICE);
             });
         }
 
@@ -300,7 +300,7 @@ namespace HitBall
 
         private void getTank()
         {
-            var amount = (ulong)4;
+            ulong amount = 4;
             // The tank id is one level above the randomTank_level_1 value for the player's current
             // unlock. The result of GetTank is not used.
             int tankId = DataConfig.GetRandomTank(PlayerData.me.unlockTankId).randomTank_level_1 + 1;

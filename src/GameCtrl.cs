@@ -222,7 +222,7 @@ namespace HitBall
 				}
 				return;
 			}
-			StartCoroutine(loadResource(resEffectPath + name, new Callback<UnityEngine.Object>(o =>
+			StartCoroutine(loadResource(resEffectPath + name, o =>
 			{
 				prefab = o as GameObject;
 				prefab.name = name;
@@ -231,7 +231,7 @@ namespace HitBall
 				{
 					callback(prefab);
 				}
-			})));
+			}));
 		}
 
 		public void GetBattleEffectPrefab(string name, Callback<GameObject> callback = null)
@@ -245,7 +245,7 @@ namespace HitBall
 				}
 				return;
 			}
-			StartCoroutine(loadResource(resBattleEffectPath + name, new Callback<UnityEngine.Object>(o =>
+			StartCoroutine(loadResource(resBattleEffectPath + name, o =>
 			{
 				prefab = o as GameObject;
 				battleEffectPrefabs[name] = prefab;
@@ -253,7 +253,7 @@ namespace HitBall
 				{
 					callback(prefab);
 				}
-			})));
+			}));
 		}
 
 		public void GetAmmoPrefab(int id, Callback<GameObject> callback = null)
@@ -268,7 +268,7 @@ namespace HitBall
 				return;
 			}
 			string name = id.ToString();
-			StartCoroutine(loadResource(resAmmoPath + name, new Callback<UnityEngine.Object>(o =>
+			StartCoroutine(loadResource(resAmmoPath + name, o =>
 			{
 				prefab = o as GameObject;
 				prefab.name = name;
@@ -277,7 +277,7 @@ namespace HitBall
 				{
 					callback(prefab);
 				}
-			})));
+			}));
 		}
 
 		public void GetTankPrefab(int id, Callback<GameObject> callback = null)
@@ -294,7 +294,7 @@ namespace HitBall
 			// Tank ids are zero-padded to two digits, for example 7 becomes "07" and 12 stays
 			// "12".
 			string name = string.Format("{0:00}", id);
-			StartCoroutine(loadResource(resTankPath + name, new Callback<UnityEngine.Object>(o =>
+			StartCoroutine(loadResource(resTankPath + name, o =>
 			{
 				prefab = o as GameObject;
 				prefab.name = name;
@@ -303,7 +303,7 @@ namespace HitBall
 				{
 					callback(prefab);
 				}
-			})));
+			}));
 		}
 
 		public void GetChapterPrefab(int id, Callback<GameObject> callback = null)
@@ -318,7 +318,7 @@ namespace HitBall
 				return;
 			}
 			string name = id.ToString();
-			StartCoroutine(loadResource(resChapterPath + name, new Callback<UnityEngine.Object>(o =>
+			StartCoroutine(loadResource(resChapterPath + name, o =>
 			{
 				prefab = o as GameObject;
 				prefab.name = name;
@@ -327,7 +327,7 @@ namespace HitBall
 				{
 					callback(prefab);
 				}
-			})));
+			}));
 		}
 		#endregion
 
@@ -344,7 +344,7 @@ namespace HitBall
 				}
 				return;
 			}
-			StartCoroutine(loadResource(resSourndPath + name, new Callback<UnityEngine.Object>(o =>
+			StartCoroutine(loadResource(resSourndPath + name, o =>
 			{
 				clip = o as AudioClip;
 				audioClips[name] = clip;
@@ -352,7 +352,7 @@ namespace HitBall
 				{
 					callback(clip);
 				}
-			})));
+			}));
 		}
 
 		/// <summary>

@@ -22,7 +22,7 @@ namespace HitBall
             });
 
             // Polled every second; the bar is hidden while the buff has no remaining progress.
-            doLoopBegin(1 * 1f, refresh);
+            doLoopBegin(1, refresh);
         }
 
         void refresh(object _data = null)

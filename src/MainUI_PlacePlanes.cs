@@ -19,7 +19,7 @@ namespace HitBall
 			comp.RemoveChildren(0,comp.numChildren-1,true);
 			// Slot keys run 1..12, matching plane ids; a planeCount above 12 would fail on the
 			// dictionary lookup.
-			for(int i=1;i<=12;i++){
+			for(int i=1;i<=DataConfig.PLANE_COUNT_MAX;i++){
 				GObject itemObj = UIPackage.CreateObjectFromURL(url);
 				itemObj.visible=false;
 				comp.AddChild(itemObj);
@@ -94,7 +94,7 @@ namespace HitBall
 		{
 			int count = PlayerData.me.planeCount;
 			for(int i=1;i<=count;i++){
-				planes[i].obj.SetXY((float)(180*((i-1)%4)),(float)(165*((i-1)/4)));
+				planes[i].obj.SetXY(180*((i-1)%4),165*((i-1)/4));
 			}
 		}
 	}

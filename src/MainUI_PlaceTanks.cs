@@ -19,7 +19,7 @@ namespace HitBall
 			string url = GetChild("n0/n0").asCom.resourceURL;
 			comp.RemoveChildren(0,comp.numChildren-1,true);
 			
-			for(int i=1;i<=12;i++){
+			for(int i=1;i<=DataConfig.PLANE_COUNT_MAX;i++){
 				GObject itemObj = UIPackage.CreateObjectFromURL(url);
 				comp.AddChild(itemObj);
 				tanks.Add(i,new MainUI_PlanesTank(itemObj,i,onTankDragStart,onTankDragEnd));
@@ -244,7 +244,7 @@ namespace HitBall
 		{
 			int count = PlayerData.me.planeCount;
 			for(int i=1;i<=count;i++){
-				tanks[i].obj.SetXY((float)(180*((i-1)%4)),(float)(165*((i-1)/4)));
+				tanks[i].obj.SetXY(180*((i-1)%4),165*((i-1)/4));
 			}
 		}
 		

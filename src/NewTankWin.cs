@@ -62,9 +62,9 @@ namespace HitBall
 			
 			GLoader diamIcon = GetChild("diam/icon").asLoader;
 			
-			goldDiam.flyDiamond(diamIcon,new Callback(delegate{
-				goldDiam.ShowEffectDiamond(new Callback(onClose));
-			}));
+			goldDiam.flyDiamond(diamIcon,delegate{
+				goldDiam.ShowEffectDiamond(onClose);
+			});
 			
 			// Diamonds are added right away, while the fly animation is still playing; the window
 			// closes after the effect.

@@ -138,7 +138,7 @@ namespace HitBall
             go.SetPivot(0.5f, 0.5f);
             go.xy = go.parent.GlobalToLocal(icon.parent.LocalToGlobal(icon.xy + icon.size / 2));
 
-            GameObject effect = GameObject.Instantiate(Resources.Load<GameObject>(effectPath)) as GameObject;
+            GameObject effect = GameObject.Instantiate(Resources.Load<GameObject>(effectPath));
             // The z of 1000 and the scale of 120 fit the prefab into UI space.
             effect.transform.localPosition = new Vector3(0, 0, 1000);
             effect.transform.localScale = Vector3.one * 120;

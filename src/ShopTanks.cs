@@ -186,7 +186,7 @@ namespace HitBall
                 // Gold price is buy_gold times the rate, truncated to whole coins; e.g. 1000 at
                 // 1.25 gives 1250.
                 info.buyGold = (ulong)(to.buy_gold * pr);
-                info.buyDiamond =(ulong) to.buy_diamond;
+                info.buyDiamond = to.buy_diamond;
                 info.buyUseGold = to.id <= golds;
                 // Diamonds are offered only where gold is not, so a row shows at most one
                 // currency.

@@ -2,28 +2,7 @@ using System;
 using Callback = SuperFramework.Callback;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using EventCallback0 = FairyGUI.EventCallback0;
 using Controller = FairyGUI.Controller;
-using EventCallback1 = FairyGUI.EventCallback1;
-using EventContext = FairyGUI.EventContext;
-using GButton = FairyGUI.GButton;
-using GComponent = FairyGUI.GComponent;
-using GGraph = FairyGUI.GGraph;
-using GImage = FairyGUI.GImage;
-using GLabel = FairyGUI.GLabel;
-using GList = FairyGUI.GList;
-using GLoader = FairyGUI.GLoader;
-using GObject = FairyGUI.GObject;
-using GoWrapper = FairyGUI.GoWrapper;
-using GProgressBar = FairyGUI.GProgressBar;
-using GRichTextField = FairyGUI.GRichTextField;
-using GRoot = FairyGUI.GRoot;
-using GTextField = FairyGUI.GTextField;
-using GTextInput = FairyGUI.GTextInput;
-using PackageItem = FairyGUI.PackageItem;
-using ScrollPane = FairyGUI.ScrollPane;
-using Stage = FairyGUI.Stage;
-using Transition = FairyGUI.Transition;
 
 namespace HitBall
 {

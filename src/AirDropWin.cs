@@ -126,7 +126,7 @@ namespace HitBall
         {
             ulong amount = 100;
             new CongratulationWin(CongratulationItemType.DIAMOND, amount);
-            PlayerData.me.AddDiamond(100);
+            PlayerData.me.AddDiamond(amount);
         }
 
         void getShouYi()
@@ -163,7 +163,7 @@ namespace HitBall
             // The tank is one level above the configured random-tank level for the player's
             // highest unlocked tank.
             int id = DataConfig.GetRandomTank(PlayerData.me.unlockTankId).randomTank_level_1 + 1;
-            DOTank TankData = DataConfig.GetTank(id);
+            DataConfig.GetTank(id);
             new CongratulationWin(CongratulationItemType.TANK, amount);
             // Every copy is added in the GoldBoxed state.
             for (uint i = 0; i < amount; i++)

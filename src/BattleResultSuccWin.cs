@@ -138,8 +138,7 @@ namespace HitBall
         {
             closeAD();
             state.selectedIndex = 1;
-            ulong diam1 = DataConfig.DIAMOND_CHAPTER_FINISHED;
-            new CongratulationWin(CongratulationItemType.DIAMOND, diam1, diamonCount,
+            new CongratulationWin(CongratulationItemType.DIAMOND, DataConfig.DIAMOND_CHAPTER_FINISHED, diamonCount,
                 (CongratulationItemType t, ulong v) =>
                 {
                     backToMain();

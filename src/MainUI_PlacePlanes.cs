@@ -68,8 +68,7 @@ namespace HitBall
 			
 			if(notFullRowNum>0){
 				//最后一行宽 （列数 * （width+gap_w） - gap_w）
-				int tX1 = tX;
-				tX1 = obj_w_gap*notFullRowNum - gap_w;
+				int tX1 = obj_w_gap*notFullRowNum - gap_w;
 				//begin_XY
 				bX1 = compWidth-tX1/2;
 			} else {

@@ -151,8 +151,7 @@ namespace HitBall
 
         void initList()
         {
-            DOTank to = DataConfig.GetTank(PlayerData.me.unlockTankId);
-            to = DataConfig.GetTank(DataConfig.TANK_COUNT);
+            DOTank to = DataConfig.GetTank(DataConfig.TANK_COUNT);
             // The row count comes from the final tank's unlock levels, so the list is built once
             // for the longest case.
             int max = UnityEngine.Mathf.Max(to.unlock_buy_gold_level, to.unlock_buy_diamond_level);

@@ -63,7 +63,7 @@ namespace HitBall
             guide = AddComp(new MainUI_Guide(this)).asComponent<MainUI_Guide>();
             AddComp(new MainUI_AirDrop(GetChild("uav")));
 
-            AddEventListener(EventCallBack.PLAYER_UNLOCK_TANK, onUnloadTank);
+            AddEventListener(EventCallBack.PLAYER_UNLOCK_TANK, onUnlockTank);
             AddEventListener(EventCallBack.PLAYER_LEVEL_UP, onLevelUp);
             AddEventListener(EventCallBack.GET_FOCUS, onAppGetFocus);
             AddEventListener(EventCallBack.LOSS_FOCUS, onAppLossFocus);
@@ -93,7 +93,7 @@ namespace HitBall
         {
         }
 
-        void onUnloadTank(object o)
+        void onUnlockTank(object o)
         {
             new NewTankWin();
         }
